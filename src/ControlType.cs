@@ -1,0 +1,8 @@
+namespace PoniesVsDragons
+{
+    public enum ControlType
+    {
+        Keyboard,
+        Gamepad
+    }
+}

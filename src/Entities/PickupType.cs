@@ -1,0 +1,10 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using PoniesVsDragons.Gameplay;
+using PoniesVsDragons.Modifiers;
+
+namespace PoniesVsDragons.Entities
+{
+    public enum PickupType { Health, Gold, Attack, None }
+}

@@ -1,0 +1,9 @@
+namespace PoniesVsDragons
+{
+    public enum Faction
+    {
+        NONE,
+        PONY,
+        DRAGON
+    }
+}

@@ -1,0 +1,9 @@
+namespace PoniesVsDragons.GameStateManagement
+{
+    public enum LineType
+    {
+        LEFT,
+        RIGHT,
+        STRAIGHT,
+    }
+}

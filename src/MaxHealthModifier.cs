@@ -1,0 +1,37 @@
+using System;
+
+namespace PoniesVsDragons
+{
+    class MaxHealthModifier : UnitModifier
+    {
+        private float healthFactor;
+
+        public MaxHealthModifier(UnitModel unit, float healthFactor)
+            : base(unit, TimeSpan.Zero, true)
+        {
+            this.healthFactor = healthFactor;
+        }
+
+        public MaxHealthModifier(UnitModel unit, ModifierInfo info)
+            : base(unit, TimeSpan.Zero, true)
+        {
+            this.healthFactor = info.Value;
+        }
+
+        protected override void OnAdd()
+        {
+            base.OnAdd();
+
+            unit.MaxHealth = (int)(unit.MaxHealth * healthFactor);
+            unit.Health = (int)(unit.Health * healthFactor);
+        }
+
+        protected override void OnRemove()
+        {
+            base.OnRemove();
+
+            unit.MaxHealth = (int)(unit.MaxHealth / healthFactor);
+            unit.Health = (int)(unit.Health / healthFactor);
+        }
+    }
+}

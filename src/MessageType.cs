@@ -1,0 +1,5 @@
+namespace PoniesVsDragons
+{
+    public enum MessageType { GAME_EVENT, }
+
+}
