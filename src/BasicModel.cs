@@ -46,7 +46,7 @@ namespace PoniesVsDragons
         /// </summary>
         /// <param name="model">Model to use</param>
         /// <param name="position">Initial position</param>
-        public BasicModel(Model model, ModelManager modelManager, Vector3 position, float maxSpeed)
+        public BasicModel(Model model, ModelManager modelManager, Vector3 position, float maxSpeed = 0f)
         {
             this.model = model;
             this.modelManager = modelManager;

@@ -15,8 +15,8 @@ namespace PoniesVsDragons
         
         public GoldModifier(UnitModel unit, ModifierInfo info)
             : base(unit, TimeSpan.Zero, false)
-        { 
-        
+        {
+            this.goldDelta = info.Value;
         }
 
         protected override void OnAdd()

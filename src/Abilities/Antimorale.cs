@@ -5,7 +5,6 @@ using PoniesVsDragons.ParticleEngine;
 using Microsoft.Xna.Framework.Graphics;
 using System.Xml.Serialization;
 using System.Linq;
-using PoniesVsDragons.StateManager;
 
 namespace PoniesVsDragons.Abilities
 {

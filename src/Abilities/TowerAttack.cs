@@ -1,4 +1,3 @@
-using PoniesVsDragons.Modifiers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using PoniesVsDragons.Gameplay;
-using PoniesVsDragons.Modifiers;
 
 namespace PoniesVsDragons.Entities
 {

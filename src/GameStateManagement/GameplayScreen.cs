@@ -46,7 +46,6 @@ namespace PoniesVsDragons.GameStateManagement
 
         Random random = new Random();
 
-        List<ParticleProjectile> projectiles = new List<ParticleProjectile>();
 
         /// <summary>
         /// Pause dimming from 0 to 1, stepped by 1/32 each Update, so a full fade takes 32 updates.
