@@ -1,6 +1,6 @@
 /*
  * Runs the real game for the tests on one thread of its own (SDL and OpenGL stay on the thread that
- * made the window) and runs the tests' work on that thread between frames.
+ * made the window) and runs the tests' work inside its frames.
  */
 using System;
 using System.Collections.Concurrent;
@@ -9,6 +9,7 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using PoniesVsDragons.GameStateManagement;
 using Xunit;
 
@@ -16,41 +17,70 @@ namespace PoniesVsDragons.Tests
 {
     public sealed class GameHost : IDisposable
     {
-        private readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
-        private readonly Thread thread;
+        /// <summary>
+        /// Runs the tests' jobs inside the game's own Update, one job at a time: each job is called
+        /// once a frame until it reports that it is done.
+        /// </summary>
+        private sealed class Driver : GameComponent
+        {
+            public readonly ConcurrentQueue<Func<bool>> Jobs = new ConcurrentQueue<Func<bool>>();
+            private Func<bool> current;
+
+            public Driver(Game game) : base(game) { }
+
+            public override void Update(GameTime gameTime)
+            {
+                if (current == null)
+                {
+                    Jobs.TryDequeue(out current);
+                }
+                if (current != null && current())
+                {
+                    current = null;
+                }
+            }
+        }
+
+        private Driver driver;
 
         internal Game1 Game { get; private set; }
 
         public GameHost()
         {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            thread = new Thread(() =>
+            using (ManualResetEventSlim started = new ManualResetEventSlim())
             {
-                foreach (Action action in work.GetConsumingEnumerable())
+                Thread thread = new Thread(() =>
                 {
-                    action();
-                }
-            });
-            thread.IsBackground = true;
-            thread.Start();
-            Run(() => { Game = new Game1(); });
+                    Game = new Game1();
+                    driver = new Driver(Game);
+                    Game.Components.Add(driver);
+                    started.Set();
+                    Game.Run();
+                });
+                thread.IsBackground = true;
+                thread.Start();
+                started.Wait();
+            }
             // The logo screen loads every asset, then hands over to the main menu.
             FramesUntil(() => TopScreen() is MainMenuScreen, 3000);
         }
 
+        /// <summary>Runs the function on the game thread inside one frame's Update.</summary>
         public T Run<T>(Func<T> function)
         {
             T result = default(T);
             ExceptionDispatchInfo error = null;
             using (ManualResetEventSlim done = new ManualResetEventSlim())
             {
-                work.Add(() =>
+                driver.Jobs.Enqueue(() =>
                 {
                     try { result = function(); }
                     catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
                     finally { done.Set(); }
+                    return true;
                 });
-                done.Wait();
+                Assert.True(done.Wait(TimeSpan.FromMinutes(2)), "the game stopped running frames");
             }
             if (error != null)
             {
@@ -64,33 +94,72 @@ namespace PoniesVsDragons.Tests
             Run(() => { action(); return true; });
         }
 
-        public void Frames(int count)
-        {
-            Run(() =>
-            {
-                for (int i = 0; i < count; i++)
-                {
-                    Game.RunOneFrame();
-                }
-            });
-        }
-
         /// <summary>Runs frames until the condition holds; fails after maxFrames.</summary>
         public void FramesUntil(Func<bool> condition, int maxFrames)
         {
-            bool met = Run(() =>
+            int frames = 0;
+            bool met = false;
+            ExceptionDispatchInfo error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
             {
-                for (int i = 0; i < maxFrames; i++)
+                driver.Jobs.Enqueue(() =>
                 {
-                    if (condition())
+                    try { met = condition(); }
+                    catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
+                    if (met || error != null || ++frames > maxFrames)
                     {
+                        done.Set();
                         return true;
                     }
-                    Game.RunOneFrame();
-                }
-                return condition();
+                    return false;
+                });
+                Assert.True(done.Wait(TimeSpan.FromMinutes(5)), "the game stopped running frames");
+            }
+            if (error != null)
+            {
+                error.Throw();
+            }
+            Assert.True(met, "condition not met within " + maxFrames + " frames; top screen " + Run(() => TopScreen()));
+        }
+
+        public void Frames(int count)
+        {
+            int frames = 0;
+            FramesUntil(() => frames++ >= count, count + 1);
+        }
+
+        /// <summary>
+        /// Hands the top screen one frame of input in which the given keys are newly pressed, the
+        /// way the ScreenManager hands it the InputState it reads each frame, then runs a frame.
+        /// </summary>
+        public void Press(params Keys[] keys)
+        {
+            Run(() =>
+            {
+                InputState input = new InputState();
+                input.CurrentKeyboardStates[0] = new KeyboardState(keys);
+                TopScreen().HandleInput(input);
             });
-            Assert.True(met, "condition not met within " + maxFrames + " frames");
+            Frames(1);
+        }
+
+        /// <summary>Goes back to the main menu the way the pause menu's Quit does.</summary>
+        public void ToMainMenu()
+        {
+            Run(() => LoadingScreen.Load(Screens, false, null, new BackgroundScreen(Screens), new MainMenuScreen(Screens)));
+            FramesUntil(() => TopScreen() is MainMenuScreen && TopScreen().ScreenState == ScreenState.Active, 600);
+        }
+
+        /// <summary>Starts a match from the main menu as the player would: Play Game, pick, Enter.</summary>
+        internal GameplayScreen StartMatch(Faction faction)
+        {
+            ToMainMenu();
+            Press(Keys.Enter);
+            Assert.IsType<CharacterPickScreen>(TopScreen());
+            Press(faction == Faction.DRAGON ? Keys.Right : Keys.Left);
+            Press(Keys.Enter);
+            FramesUntil(() => TopScreen() is GameplayScreen && TopScreen().ScreenState == ScreenState.Active, 600);
+            return (GameplayScreen)TopScreen();
         }
 
         internal ScreenManager Screens
@@ -105,7 +174,7 @@ namespace PoniesVsDragons.Tests
 
         public void Dispose()
         {
-            work.CompleteAdding();
+            Run(() => Game.Exit());
         }
     }
 
