@@ -4,6 +4,7 @@
  */
 using System;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.ExceptionServices;
@@ -141,6 +142,37 @@ namespace PoniesVsDragons.Tests
                 TopScreen().HandleInput(input);
             });
             Frames(1);
+        }
+
+        /// <summary>
+        /// Holds a key down on the X display for a few frames, as a player does, for the parts of
+        /// the game that read the keyboard themselves (the controllers, the console).
+        /// </summary>
+        public void HoldKey(string key, int frames = 3)
+        {
+            Xdo("keydown " + key);
+            Frames(frames);
+            Xdo("keyup " + key);
+            Frames(2);
+        }
+
+        /// <summary>Presses a mouse button at a point of the screen for a few frames.</summary>
+        public void Click(int x, int y, int button = 1, int frames = 3)
+        {
+            Xdo("mousemove " + x + " " + y);
+            Frames(2);
+            Xdo("mousedown " + button);
+            Frames(frames);
+            Xdo("mouseup " + button);
+            Frames(2);
+        }
+
+        private static void Xdo(string arguments)
+        {
+            using (Process xdotool = Process.Start("xdotool", arguments))
+            {
+                xdotool.WaitForExit();
+            }
         }
 
         /// <summary>Goes back to the main menu the way the pause menu's Quit does.</summary>

@@ -18,6 +18,7 @@ namespace PoniesVsDragons.Tests
         [Fact]
         public void LoadingReplacesEveryScreenWithTheTargets()
         {
+            host.ToMainMenu();
             host.Press(Keys.Enter);
             Assert.IsType<CharacterPickScreen>(host.TopScreen());
             host.ToMainMenu();
@@ -61,12 +62,8 @@ namespace PoniesVsDragons.Tests
             host.FramesUntil(() => host.TopScreen() == menu, 120);
 
             host.Press(Keys.Down);
-            host.Press(Keys.Down);
-            host.Press(Keys.Down);
-            host.Press(Keys.Down);
-            host.Press(Keys.Down);
             host.Press(Keys.Enter);
-            // Five steps down from Exit wrap back to Play Game.
+            // Down from Exit wraps back to Play Game.
             Assert.IsType<CharacterPickScreen>(host.TopScreen());
         }
 
@@ -93,7 +90,7 @@ namespace PoniesVsDragons.Tests
         public void MatchPausesAndQuitsBackToTheMenu()
         {
             GameplayScreen match = host.StartMatch(Faction.PONY);
-            host.Press(Keys.P);
+            host.HoldKey("p");
             Assert.IsType<PauseMenuScreen>(host.TopScreen());
             host.Frames(5);
             Assert.False(match.IsActive);

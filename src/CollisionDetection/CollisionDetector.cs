@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -15,7 +16,7 @@ namespace PoniesVsDragons.CollisionDetection
             {"tail",true},
             {"tree",true}
         };
-        static Dictionary<ModelMesh, BoundingBox> boundingBoxCache = new Dictionary<ModelMesh, BoundingBox>();
+        static ConcurrentDictionary<ModelMesh, BoundingBox> boundingBoxCache = new ConcurrentDictionary<ModelMesh, BoundingBox>();
         //Rough collision test. Checks bounding spheres only.
         public static bool IsColliding(IEntity model, List<IEntity> colliders)
         {
