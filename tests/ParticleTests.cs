@@ -124,7 +124,11 @@ namespace PoniesVsDragons.Tests
             Camera camera = (Camera)Field(match, "camera");
             HashSet<ParticleEmitterEntity> before = host.Run(() => new HashSet<ParticleEmitterEntity>(Entities(particleManager)));
 
-            // A left click above the hero fires its attack, whose projectile trails particles.
+            // With the pointer above the hero, the hero turns to face up the screen; a left click
+            // then fires its attack that way, and the projectile trails particles.
+            ModelManager models = (ModelManager)Field(match, "modelManager");
+            MoveMouse(640, 200);
+            host.FramesUntil(() => Math.Abs(Math.IEEERemainder(models.PlayerHero.Facing - models.PlayerHero.DesiredFacing, MathHelper.TwoPi)) < 0.01, 120);
             host.Click(640, 200);
             RenderTarget2D target = host.Run(() => NewTarget(host.Game.GraphicsDevice));
             try
@@ -145,11 +149,19 @@ namespace PoniesVsDragons.Tests
                         }
                     });
                     return LitPixels(pixels, 0, Size) > 0;
-                }, 30);
+                }, 60);
             }
             finally
             {
                 host.Run(() => target.Dispose());
+            }
+        }
+
+        private static void MoveMouse(int x, int y)
+        {
+            using (System.Diagnostics.Process xdotool = System.Diagnostics.Process.Start("xdotool", "mousemove " + x + " " + y))
+            {
+                xdotool.WaitForExit();
             }
         }
 
