@@ -98,7 +98,7 @@ namespace PoniesVsDragons.Tests
 
             // Hero Attack (left button): a projectile flies ahead and takes 40 from the enemy.
             float before = host.Run(() => dragon.Health);
-            host.Click(UnitHelp.AheadX, UnitHelp.AheadY, 1, 1);
+            host.Click(UnitHelp.AheadX, UnitHelp.AheadY, 1, 3);
             host.FramesUntil(() => dragon.Health < before - 30, 60);
             host.Frames(5);
             Assert.InRange(before - host.Run(() => dragon.Health), 35f, 41f);
@@ -130,7 +130,7 @@ namespace PoniesVsDragons.Tests
             Hero dragon = models.PlayerHero, pony = models.EnemyHero;
 
             float before = host.Run(() => pony.Health);
-            host.Click(UnitHelp.AheadX, UnitHelp.AheadY, 1, 1);
+            host.Click(UnitHelp.AheadX, UnitHelp.AheadY, 1, 3);
             host.FramesUntil(() => pony.Health < before - 30, 60);
 
             // Firebreath (2): six ticks of 30 around a point ahead.
