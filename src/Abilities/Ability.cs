@@ -21,15 +21,21 @@ namespace PoniesVsDragons.Abilities
         /// Adds the activator's cooldown adjustment (milliseconds, negative shortens) to the cooldown,
         /// never going below zero.
         /// </summary>
-        public TimeSpan AdjustedTimeToUse(UnitModel activator) {
+        public TimeSpan AdjustedTimeToUse(UnitModel activator)
+        {
             TimeSpan adjustedTimeToUse = new TimeSpan();
             int activatorCooldownAdjustment = activator.CooldownAdjustment;
             TimeSpan timeSpanCooldownAdjustment = new TimeSpan(0, 0, 0, 0, Math.Abs(activatorCooldownAdjustment));
-            if (activatorCooldownAdjustment > 0) {
+            if (activatorCooldownAdjustment > 0)
+            {
                 adjustedTimeToUse = Cooldown.Add(timeSpanCooldownAdjustment);
-            } else if (Cooldown > timeSpanCooldownAdjustment) {
+            }
+            else if (Cooldown > timeSpanCooldownAdjustment)
+            {
                 adjustedTimeToUse = Cooldown.Subtract(timeSpanCooldownAdjustment);
-            } else {
+            }
+            else
+            {
                 adjustedTimeToUse = TimeSpan.Zero;
             }
             return adjustedTimeToUse;
