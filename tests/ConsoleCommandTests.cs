@@ -29,7 +29,7 @@ namespace PoniesVsDragons.Tests
         public void HeroCommandsReportMoveTurnAndRespawnTheHeroes()
         {
             GameplayScreen match = host.StartMatch(Faction.PONY);
-            ModelManager models = ModelsOf(match);
+            ModelManager models = GameHost.Models(match);
             GameConsole console = host.Game.Console;
             HeroOptions heroOptions = host.Run(() => OptionManager.GetInstance().Heroes);
             float target = 0;
@@ -79,7 +79,7 @@ namespace PoniesVsDragons.Tests
         public void AbilityUpgradeAndSaveCommandsReadAndChangeTheOptions()
         {
             GameplayScreen match = host.StartMatch(Faction.PONY);
-            ModelManager models = ModelsOf(match);
+            ModelManager models = GameHost.Models(match);
             GameConsole console = host.Game.Console;
             AbilityInfo heroAttack = host.Run(() => OptionManager.GetInstance().Abilities["hero attack"]);
             float cooldown = heroAttack.Cooldown;
@@ -136,7 +136,7 @@ namespace PoniesVsDragons.Tests
         public void BadCommandLinesAnswerWithUsageOrErrorAndChangeNothing()
         {
             GameplayScreen match = host.StartMatch(Faction.PONY);
-            ModelManager models = ModelsOf(match);
+            ModelManager models = GameHost.Models(match);
             GameConsole console = host.Game.Console;
             host.Run(() => console.Toggle());
             try
@@ -244,11 +244,6 @@ namespace PoniesVsDragons.Tests
             return added.Skip(1).ToList();
         }
 
-        private static ModelManager ModelsOf(GameplayScreen match)
-        {
-            FieldInfo field = typeof(GameplayScreen).GetField("modelManager", BindingFlags.NonPublic | BindingFlags.Instance);
-            return (ModelManager)field.GetValue(match);
-        }
 
         private static float AngleBetween(float a, float b)
         {

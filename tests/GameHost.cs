@@ -7,6 +7,7 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
@@ -156,10 +157,16 @@ namespace PoniesVsDragons.Tests
             Frames(2);
         }
 
+        /// <summary>Moves the mouse pointer on the X display.</summary>
+        public void MoveMouse(int x, int y)
+        {
+            Xdo("mousemove " + x + " " + y);
+        }
+
         /// <summary>Presses a mouse button at a point of the screen for a few frames.</summary>
         public void Click(int x, int y, int button = 1, int frames = 3)
         {
-            Xdo("mousemove " + x + " " + y);
+            MoveMouse(x, y);
             Frames(2);
             Xdo("mousedown " + button);
             Frames(frames);
@@ -192,6 +199,13 @@ namespace PoniesVsDragons.Tests
             Press(Keys.Enter);
             FramesUntil(() => TopScreen() is GameplayScreen && TopScreen().ScreenState == ScreenState.Active, 600);
             return (GameplayScreen)TopScreen();
+        }
+
+        /// <summary>The match's ModelManager, which GameplayScreen keeps to itself.</summary>
+        internal static ModelManager Models(GameplayScreen match)
+        {
+            return (ModelManager)typeof(GameplayScreen)
+                .GetField("modelManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(match);
         }
 
         internal ScreenManager Screens

@@ -127,7 +127,7 @@ namespace PoniesVsDragons.Tests
             // With the pointer above the hero, the hero turns to face up the screen; a left click
             // then fires its attack that way, and the projectile trails particles.
             ModelManager models = (ModelManager)Field(match, "modelManager");
-            MoveMouse(640, 200);
+            host.MoveMouse(640, 200);
             host.FramesUntil(() => Math.Abs(Math.IEEERemainder(models.PlayerHero.Facing - models.PlayerHero.DesiredFacing, MathHelper.TwoPi)) < 0.01, 120);
             host.Click(640, 200);
             RenderTarget2D target = host.Run(() => NewTarget(host.Game.GraphicsDevice));
@@ -157,13 +157,6 @@ namespace PoniesVsDragons.Tests
             }
         }
 
-        private static void MoveMouse(int x, int y)
-        {
-            using (System.Diagnostics.Process xdotool = System.Diagnostics.Process.Start("xdotool", "mousemove " + x + " " + y))
-            {
-                xdotool.WaitForExit();
-            }
-        }
 
         private static BurnParticleSystem NewBurnSystem(GraphicsDevice device)
         {

@@ -23,7 +23,7 @@ namespace PoniesVsDragons.Tests
 
         private Hero StartAsPony(out ModelManager models)
         {
-            models = UnitHelp.Models(host.StartMatch(Faction.PONY));
+            models = GameHost.Models(host.StartMatch(Faction.PONY));
             return models.PlayerHero;
         }
 

@@ -21,20 +21,6 @@ namespace PoniesVsDragons.Tests
         /// <summary>Top centre of the screen: the player hero faces and walks along +Z.</summary>
         public const int AheadX = 640, AheadY = 100;
 
-        public static ModelManager Models(GameplayScreen match)
-        {
-            return (ModelManager)typeof(GameplayScreen)
-                .GetField("modelManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(match);
-        }
-
-        public static void MouseTo(int x, int y)
-        {
-            using (Process xdotool = Process.Start("xdotool", "mousemove " + x + " " + y))
-            {
-                xdotool.WaitForExit();
-            }
-        }
-
         public static Vector3 Ahead(UnitModel unit, float distance)
         {
             return unit.Position + new Vector3((float)Math.Sin(unit.Facing), 0, (float)Math.Cos(unit.Facing)) * distance;
@@ -63,8 +49,8 @@ namespace PoniesVsDragons.Tests
         /// </summary>
         private ModelManager DuelInTheMiddle(Faction faction)
         {
-            ModelManager models = UnitHelp.Models(host.StartMatch(faction));
-            UnitHelp.MouseTo(UnitHelp.AheadX, UnitHelp.AheadY);
+            ModelManager models = GameHost.Models(host.StartMatch(faction));
+            host.MoveMouse(UnitHelp.AheadX, UnitHelp.AheadY);
             host.Run(() => models.PlayerHero.Position = new Vector3(0, 0, -300));
             host.FramesUntil(() => Math.Abs(models.PlayerHero.Facing) < 0.1f, 120);
             host.Run(() =>
@@ -82,7 +68,7 @@ namespace PoniesVsDragons.Tests
         [Fact]
         public void RightMouseButtonWalksTheHeroTowardTheCursor()
         {
-            ModelManager models = UnitHelp.Models(host.StartMatch(Faction.PONY));
+            ModelManager models = GameHost.Models(host.StartMatch(Faction.PONY));
             Vector3 start = host.Run(() => models.PlayerHero.Position);
             host.Click(UnitHelp.AheadX, UnitHelp.AheadY, 3, 20);
             Vector3 moved = host.Run(() => models.PlayerHero.Position) - start;
@@ -153,7 +139,7 @@ namespace PoniesVsDragons.Tests
         [Fact]
         public void DeadHeroPaysTheOtherAndRespawnsAtFullHealth()
         {
-            ModelManager models = UnitHelp.Models(host.StartMatch(Faction.PONY));
+            ModelManager models = GameHost.Models(host.StartMatch(Faction.PONY));
             Hero player = models.PlayerHero, enemy = models.EnemyHero;
             // A Respawn modifier of -9 shortens the 10 second death to one second; the enemy dies
             // far from its spawn point.
@@ -194,9 +180,9 @@ namespace PoniesVsDragons.Tests
         [Fact]
         public void BuildTowerNeedsAnOwnCityNearby()
         {
-            ModelManager models = UnitHelp.Models(host.StartMatch(Faction.PONY));
+            ModelManager models = GameHost.Models(host.StartMatch(Faction.PONY));
             Hero player = models.PlayerHero;
-            UnitHelp.MouseTo(UnitHelp.AheadX, UnitHelp.AheadY);
+            host.MoveMouse(UnitHelp.AheadX, UnitHelp.AheadY);
             host.Run(() => player.Position = Vector3.Zero);
             host.FramesUntil(() => Math.Abs(player.Facing) < 0.1f, 120);
             Func<int> ownTowers = () => host.Run(() => models.Towers.Count(t => t.Owner == player));
@@ -228,7 +214,7 @@ namespace PoniesVsDragons.Tests
         [Fact]
         public void PickupsOfEachKindGiveTheirEffect()
         {
-            ModelManager models = UnitHelp.Models(host.StartMatch(Faction.PONY));
+            ModelManager models = GameHost.Models(host.StartMatch(Faction.PONY));
             Hero player = models.PlayerHero;
             PickupManager pickups = (PickupManager)typeof(ModelManager)
                 .GetField("pickupManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(models);
@@ -258,7 +244,7 @@ namespace PoniesVsDragons.Tests
         [Fact]
         public void DestroyingTheEnemyMainCityWinsTheMatch()
         {
-            ModelManager models = UnitHelp.Models(host.StartMatch(Faction.PONY));
+            ModelManager models = GameHost.Models(host.StartMatch(Faction.PONY));
             City main = host.Run(() => models.Cities.Single(c => c.Owner == models.EnemyHero && c.IsMain));
             Action<City> destroy = c => c.AddModifiers(UnitHelp.Infos(new ModifierInfo("Damage", 0, c.MaxHealth, false, "")));
             // The main city is shielded while its other cities stand.

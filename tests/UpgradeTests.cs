@@ -25,9 +25,9 @@ namespace PoniesVsDragons.Tests
         public void UpgradeKeyOpensTheTreeAndEnterBuysTheSelectedUpgrade()
         {
             GameplayScreen match = host.StartMatch(Faction.PONY);
-            ModelManager models = ModelsOf(match);
+            ModelManager models = GameHost.Models(match);
             // The screen selects whatever icon the mouse rests on, so keep the mouse off the trees.
-            MoveMouse(1200, 700);
+            host.MoveMouse(1200, 700);
             host.Run(() => { models.PlayerHero.Gold = 5000; });
 
             host.HoldKey("u");
@@ -82,7 +82,7 @@ namespace PoniesVsDragons.Tests
         public void PurchaseNeedsTheGoldTheParentAndAnUnboughtUpgrade()
         {
             GameplayScreen match = host.StartMatch(Faction.PONY);
-            ModelManager models = ModelsOf(match);
+            ModelManager models = GameHost.Models(match);
             host.Run(() =>
             {
                 UpgradeManager upgrades = UpgradeManager.GetInstance();
@@ -124,7 +124,7 @@ namespace PoniesVsDragons.Tests
         public void ANewMatchStartsWithNothingBought()
         {
             GameplayScreen first = host.StartMatch(Faction.PONY);
-            ModelManager firstModels = ModelsOf(first);
+            ModelManager firstModels = GameHost.Models(first);
             host.Run(() =>
             {
                 UpgradeManager upgrades = UpgradeManager.GetInstance();
@@ -138,7 +138,7 @@ namespace PoniesVsDragons.Tests
             });
 
             GameplayScreen second = host.StartMatch(Faction.PONY);
-            ModelManager models = ModelsOf(second);
+            ModelManager models = GameHost.Models(second);
             Assert.NotSame(firstModels, models);
             host.Run(() =>
             {
@@ -164,7 +164,7 @@ namespace PoniesVsDragons.Tests
         public void UnitsMadeAfterAPurchaseCarryItsModifiersAndAbilities()
         {
             GameplayScreen match = host.StartMatch(Faction.PONY);
-            ModelManager models = ModelsOf(match);
+            ModelManager models = GameHost.Models(match);
             OptionManager options = OptionManager.GetInstance();
             List<Creep> spawned = null;
             Tower built = null;
@@ -226,18 +226,6 @@ namespace PoniesVsDragons.Tests
             return null;
         }
 
-        private static ModelManager ModelsOf(GameplayScreen match)
-        {
-            return (ModelManager)typeof(GameplayScreen)
-                .GetField("modelManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(match);
-        }
 
-        private static void MoveMouse(int x, int y)
-        {
-            using (Process xdotool = Process.Start("xdotool", "mousemove " + x + " " + y))
-            {
-                xdotool.WaitForExit();
-            }
-        }
     }
 }
