@@ -104,7 +104,7 @@ namespace PoniesVsDragons
             base.Update(gameTime);
 
             //drop the shield once this is the last city
-            if (isMain && modelManager.Cities.Where(c => c.Owner == Owner).Count() == 1)
+            if (isMain && shield != null && modelManager.Cities.Where(c => c.Owner == Owner).Count() == 1)
             {
                 shield.StartExpiring = true;
             }

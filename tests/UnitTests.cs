@@ -241,8 +241,25 @@ namespace PoniesVsDragons.Tests
             });
         }
 
-        [Fact]
-        public void DestroyingTheEnemyMainCityWinsTheMatch()
+        /// <summary>Runs at the shipped detail level and at 0, where no particles (and no shield) are made.</summary>
+        [Theory]
+        [InlineData(null)]
+        [InlineData(0)]
+        public void DestroyingTheEnemyMainCityWinsTheMatch(int? levelOfDetail)
+        {
+            int shippedLevel = host.Run(() => OptionManager.GetInstance().LevelOfDetail);
+            host.Run(() => OptionManager.GetInstance().LevelOfDetail = levelOfDetail ?? shippedLevel);
+            try
+            {
+                PlayToVictory();
+            }
+            finally
+            {
+                host.Run(() => OptionManager.GetInstance().LevelOfDetail = shippedLevel);
+            }
+        }
+
+        private void PlayToVictory()
         {
             ModelManager models = GameHost.Models(host.StartMatch(Faction.PONY));
             City main = host.Run(() => models.Cities.Single(c => c.Owner == models.EnemyHero && c.IsMain));
