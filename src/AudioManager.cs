@@ -106,6 +106,7 @@ namespace PoniesVsDragons
             if (initializedBGM && !bgm.IsStopped)
             {
                 bgm.Stop(AudioStopOptions.Immediate);
+                bgm.Dispose();
                 initializedBGM = false;
             }
         }
@@ -144,6 +145,7 @@ namespace PoniesVsDragons
 
         public void Update()
         {
+            audioEngine.Update();
             int cuesLeft = cues.Count;
             for (int i = 0; i < cuesLeft; i++)
             {
@@ -151,6 +153,10 @@ namespace PoniesVsDragons
                 if (cueInstance.IsPlaying)
                 {
                     cues.Enqueue(cueInstance);
+                }
+                else
+                {
+                    cueInstance.Dispose();
                 }
             }
         }

@@ -112,13 +112,15 @@ namespace PoniesVsDragons
             // If they've stopped moving
             if (lastPosition == position && skinningData != null)
             {
-                // Reset to idle
-                animationPlayer.StartClip(skinningData.AnimationClips["idle"]);
+                // Reset to idle, unless it is already playing
+                if (animationPlayer.CurrentClip != skinningData.AnimationClips["idle"])
+                    animationPlayer.StartClip(skinningData.AnimationClips["idle"]);
             }
             else if (skinningData != null)
             {
-                // Turn them to run
-                animationPlayer.StartClip(skinningData.AnimationClips["run"]);
+                // Turn them to run, unless they already run
+                if (animationPlayer.CurrentClip != skinningData.AnimationClips["run"])
+                    animationPlayer.StartClip(skinningData.AnimationClips["run"]);
             }
 
             lastPosition = position;

@@ -39,12 +39,12 @@ namespace PoniesVsDragons
 
         public XElement ToXElement()
         {
-            XElement cityOptions = new XElement("CityOptions");
+            XElement cityOptions = new XElement("CityPlacementOptions");
             cityOptions.Add(new XElement("GoldOnKill", GoldOnKill));
 
             XElement mainCity = new XElement("MainCity");
             mainCity.Add(new XElement("Xpos", PlayerMainLocation.X));
-            mainCity.Add(new XElement("Ypos", PlayerMainLocation.Y));
+            mainCity.Add(new XElement("Ypos", -PlayerMainLocation.Y));
             mainCity.Add(new XElement("Health", MainCityHealth));
             
             cityOptions.Add(mainCity);
@@ -53,7 +53,7 @@ namespace PoniesVsDragons
             {
                 XElement ancillaryCity = new XElement("AncillaryCity");
                 ancillaryCity.Add(new XElement("Xpos", loc.X));
-                ancillaryCity.Add(new XElement("Ypos", loc.Y));
+                ancillaryCity.Add(new XElement("Ypos", -loc.Y));
                 ancillaryCity.Add(new XElement("Health", AncillaryCityHealth));
                 cityOptions.Add(ancillaryCity);
             }

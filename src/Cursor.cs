@@ -1,8 +1,8 @@
 /*
  * Draws an on-screen cursor that follows the mouse, raises left, right or middle click events when
  * a button goes down, and turns the cursor position into a world-space picking ray. Update reads
- * the mouse once per frame, fires at most one click event, then keeps that state so the next
- * Update can tell new presses from held ones. LoadContent must run before Draw or
+ * the mouse once per frame after keeping the previous frame's state, so it can tell new presses
+ * from held ones, and fires at most one click event. LoadContent must run before Draw or
  * CalculateCursorRay, because it creates the sprite batch and loads the texture. A gamepad path
  * can also move the position with the left stick or D-pad, at a fixed speed and clamped to the
  * viewport.
@@ -123,6 +123,9 @@ namespace PoniesVsDragons
         private void UpdateWindowsInput()
         {
             {
+                // The state read by the previous Update becomes the last one only now, so WheelValue
+                // and the click checks compare this frame with the one before.
+                lastMouseState = currentMouseState;
                 currentMouseState = Mouse.GetState();
 
                 position.X = currentMouseState.X;
@@ -150,10 +153,6 @@ namespace PoniesVsDragons
                         MiddleClick(this, new CursorEventArgs());
 
                 }
-
-                // This must come after the click checks. Saving it earlier would make current and
-                // last identical, and no press would ever be detected.
-                lastMouseState = currentMouseState;
             }
         }
 

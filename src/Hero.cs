@@ -29,10 +29,10 @@ namespace PoniesVsDragons
         private bool alive;
         private float remainingRespawnTime;
         /// <summary>
-        /// The Group Heal amount from the options, kept here because GroupHeal writes
-        /// AdditionalGroupHealHealth back over the option on every use.
+        /// Health this hero's Group Heal restores on top of the option's amount; nothing raises
+        /// it yet, so it stays 0.
         /// </summary>
-        private float groupHealHealth;
+        private float additionalGroupHealHealth;
         private List<string> hudAbilities;
         #endregion
 
@@ -64,7 +64,6 @@ namespace PoniesVsDragons
                 AddAbility("Group Heal");
                 hudAbilities.Add("Rainbow Laser");
                 hudAbilities.Add("Group Heal");
-                groupHealHealth = OptionManager.GetInstance().Abilities["group heal"].Modifiers.Where(m => m.Type == "Heal").First().Value;
             }
             else if (faction == Faction.DRAGON)
             {
@@ -93,12 +92,11 @@ namespace PoniesVsDragons
         }
 
         /// <summary>
-        /// The whole amount one Group Heal restores. GroupHeal copies it over the option before
-        /// healing, so it must not be only a bonus.
+        /// Health that GroupHeal adds to the option's heal amount when this hero casts it.
         /// </summary>
         public float AdditionalGroupHealHealth
         {
-            get { return groupHealHealth; }
+            get { return additionalGroupHealHealth; }
         }
 
         /// <summary>

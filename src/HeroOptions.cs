@@ -29,7 +29,7 @@ namespace PoniesVsDragons
 
         public XElement ToXElement()
         {
-            XElement heroOptions = new XElement("HeroOptions");
+            XElement heroOptions = new XElement("HeroPlacementOptions");
             heroOptions.Add(new XElement("Health", InitialHealth));
             heroOptions.Add(new XElement("DeathCooldown", DeathCooldown));
             heroOptions.Add(new XElement("HealthRegenRate", HealthRegenRate));

@@ -135,6 +135,7 @@ namespace PoniesVsDragons {
             this.PauseLevel += new System.EventHandler<PoniesVsDragonsEventArgs>(this.FireAnyEvent);
             this.QuitLevel += new System.EventHandler<PoniesVsDragonsEventArgs>(this.FireAnyEvent);
             this.MoveUnit += new System.EventHandler<PoniesVsDragonsEventArgs>(this.FireAnyEvent);
+            this.UseAbility += new System.EventHandler<PoniesVsDragonsEventArgs>(this.FireAnyEvent);
             this.ToggleUpgrades += new System.EventHandler<PoniesVsDragonsEventArgs>(this.FireAnyEvent);
         }
         private void FireQuitLevel(GameTime gameTime) {

@@ -22,16 +22,16 @@ namespace PoniesVsDragons
         {
             base.OnAdd();
 
-            unit.MaxHealth = (int)(unit.MaxHealth * healthFactor);
-            unit.Health = (int)(unit.Health * healthFactor);
+            unit.MaxHealth = (int)Math.Round(unit.MaxHealth * healthFactor);
+            unit.Health = unit.Health * healthFactor;
         }
 
         protected override void OnRemove()
         {
             base.OnRemove();
 
-            unit.MaxHealth = (int)(unit.MaxHealth / healthFactor);
-            unit.Health = (int)(unit.Health / healthFactor);
+            unit.MaxHealth = (int)Math.Round(unit.MaxHealth / healthFactor);
+            unit.Health = unit.Health / healthFactor;
         }
     }
 }

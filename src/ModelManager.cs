@@ -407,9 +407,9 @@ namespace PoniesVsDragons
                 c.Update(gameTime);
             }
 
-            // Creeps are pushed on worker threads, one creep per task, against the other creeps,
-            // towers, cities, living heroes and walls.
-            Parallel.ForEach(creeps, (creep) =>
+            // Creeps are pushed one after another, so no creep moves while another reads its
+            // position, against the other creeps, towers, cities, living heroes and walls.
+            creeps.ForEach((creep) =>
                 {
                     CollisionDetection.CollisionDetector.PushFromColliders(creep, creeps.Where(c => c != creep));
                     CollisionDetection.CollisionDetector.PushFromColliders(creep, towers);
@@ -589,7 +589,7 @@ namespace PoniesVsDragons
         {
             SceneOptions opts = options.Scene;
             return (opts.MapBottomRightCorner.X - options.Scene.MapTopLeftCorner.X) * 
-                   (modelPos.Z - options.Scene.MapTopLeftCorner.X) -
+                   (modelPos.Z - options.Scene.MapTopLeftCorner.Z) -
                    (options.Scene.MapBottomRightCorner.Z - options.Scene.MapTopLeftCorner.Z) * (modelPos.X - options.Scene.MapTopLeftCorner.X) > 0;
         }
 

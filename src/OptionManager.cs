@@ -2,7 +2,8 @@
  * Builds one shared settings object that reads gameoptions.xml the first time GetInstance is
  * called, turning each XML section into an options object exposed through properties. Later
  * property sets change only the copy in memory until SaveOptions writes an options element, built
- * from the control type, logo time and each options object's own element, to the given file. City
+ * from the control type, logo time, level of detail and each options object's own element, to the
+ * given file, in the form LoadOptions reads. City
  * and tower positions are stored twice: once with the file's y negated, and once reflected through
  * the origin for the opposing side.
  */
@@ -197,15 +198,17 @@ namespace PoniesVsDragons
         {
             XElement options = new XElement("options");
             options.Add(new XElement("PlayerControlType", this.PlayerControlType.ToString()));
-            // A TimeSpan content value is written in XML duration form, so 2 seconds becomes PT2S.
-            options.Add(new XElement("LogoScreenMinDisplay", this.LogoScreenMinDisplay));
+            // Written in seconds, as LoadOptions reads it.
+            options.Add(new XElement("LogoScreenMinDisplay", this.LogoScreenMinDisplay.TotalSeconds));
             options.Add(this.scene.ToXElement());
             options.Add(this.cities.ToXElement());
             options.Add(this.towers.ToXElement());
             options.Add(this.heroes.ToXElement());
             options.Add(this.abilities.ToXElement());
             options.Add(this.creeps.ToXElement());
-            
+            options.Add(new XElement("PerformanceOptions", new XElement("LevelOfDetail", this.lod)));
+            options.Add(this.pickups.ToXElement());
+
             options.Save(filename);
         }
 

@@ -40,13 +40,13 @@ namespace PoniesVsDragons
     class RespawnModifier : UnitModifier
     {
         float respawnDelta;
-        public RespawnModifier(UnitModel unit, TimeSpan duration, float respawnDelta)
-            : base(unit, duration, true)
+        public RespawnModifier(UnitModel unit, TimeSpan duration, float respawnDelta, bool persistent = true)
+            : base(unit, duration, persistent)
         {
             this.respawnDelta = respawnDelta;
         }
         public RespawnModifier(UnitModel unit, ModifierInfo info)
-            : this(unit, TimeSpan.FromSeconds(info.Duration), info.Value)
+            : this(unit, TimeSpan.FromSeconds(info.Duration), info.Value, info.Persistent)
         {
         }
 

@@ -26,18 +26,19 @@ namespace PoniesVsDragons
 
         /**
          * We only save player towers.
-         * We also save the placement range. 
+         * We also save the placement range and the gold on kill.
          */
         public XElement ToXElement()
         {
-            XElement towerOptions = new XElement("TowerOptions");
+            XElement towerOptions = new XElement("TowerPlacementOptions");
             towerOptions.Add(new XElement("PlacementRange", PlacementRange));
+            towerOptions.Add(new XElement("GoldOnKill", GoldOnKill));
 
             foreach (Vector2 loc in PlayerTowerList)
             {
                 XElement tower = new XElement("Tower");
                 tower.Add(new XElement("Xpos", loc.X));
-                tower.Add(new XElement("Ypos", loc.Y));
+                tower.Add(new XElement("Ypos", -loc.Y));
                 tower.Add(new XElement("Health", TowerHealth));
                 towerOptions.Add(tower);
             }

@@ -224,7 +224,7 @@ namespace PoniesVsDragons
         /// <summary>
         /// Handler for a controller's UseAbility event. Nothing happens while stunned or while the
         /// named ability is missing or cooling down. An event with a Target uses the targeted
-        /// activation, which does not check the cooldown itself.
+        /// activation.
         /// </summary>
         public void UseAbility(object sender, PoniesVsDragonsEventArgs e)
         {

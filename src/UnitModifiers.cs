@@ -51,11 +51,11 @@ namespace PoniesVsDragons {
 
         float cooldownDelta;
 
-        public CooldownModifier(UnitModel unit, TimeSpan duration, float cooldownDelta) : base(unit, duration, true) {
+        public CooldownModifier(UnitModel unit, TimeSpan duration, float cooldownDelta, bool persistent = true) : base(unit, duration, persistent) {
             this.cooldownDelta = cooldownDelta;
         }
 
-        public CooldownModifier(UnitModel unit, ModifierInfo info) : this(unit, TimeSpan.FromSeconds(info.Duration), info.Value){
+        public CooldownModifier(UnitModel unit, ModifierInfo info) : this(unit, TimeSpan.FromSeconds(info.Duration), info.Value, info.Persistent){
         }
 
         public float CooldownDelta {

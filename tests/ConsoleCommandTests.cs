@@ -84,6 +84,7 @@ namespace PoniesVsDragons.Tests
             AbilityInfo heroAttack = host.Run(() => OptionManager.GetInstance().Abilities["hero attack"]);
             float cooldown = heroAttack.Cooldown;
             string file = Path.Combine(Path.GetTempPath(), "conptests-" + Guid.NewGuid().ToString("N") + ".xml");
+            string folder = Path.ChangeExtension(file, null);
             try
             {
                 host.Run(() =>
@@ -124,11 +125,42 @@ namespace PoniesVsDragons.Tests
                 XElement savedAttack = saved.Element("AbilityOptions").Elements("Ability")
                     .Single(a => (string)a.Element("Name") == "hero attack");
                 Assert.Equal(2f, (float)savedAttack.Element("Cooldown"));
+
+                // Loaded as the options file, the saved file gives back the options it was saved from.
+                Directory.CreateDirectory(folder);
+                File.Copy(file, Path.Combine(folder, "gameoptions.xml"));
+                host.Run(() =>
+                {
+                    OptionManager current = OptionManager.GetInstance();
+                    string workingDirectory = Directory.GetCurrentDirectory();
+                    Directory.SetCurrentDirectory(folder);
+                    OptionManager loaded;
+                    try
+                    {
+                        loaded = (OptionManager)Activator.CreateInstance(typeof(OptionManager), true);
+                    }
+                    finally
+                    {
+                        Directory.SetCurrentDirectory(workingDirectory);
+                    }
+                    Assert.Equal(current.LogoScreenMinDisplay, loaded.LogoScreenMinDisplay);
+                    Assert.Equal(current.LevelOfDetail, loaded.LevelOfDetail);
+                    Assert.Equal(current.Cities.PlayerMainLocation, loaded.Cities.PlayerMainLocation);
+                    Assert.Equal(current.Towers.EnemyTowerList, loaded.Towers.EnemyTowerList);
+                    Assert.Equal(current.Towers.GoldOnKill, loaded.Towers.GoldOnKill);
+                    Assert.Equal(current.Heroes.EnemyHeroLocation, loaded.Heroes.EnemyHeroLocation);
+                    Assert.Equal(current.Pickups.SpawnInterval, loaded.Pickups.SpawnInterval);
+                    Assert.Equal(2f, loaded.Abilities["hero attack"].Cooldown);
+                });
             }
             finally
             {
                 host.Run(() => heroAttack.Cooldown = cooldown);
                 File.Delete(file);
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
             }
         }
 

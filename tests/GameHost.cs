@@ -174,7 +174,7 @@ namespace PoniesVsDragons.Tests
             Frames(2);
         }
 
-        private static void Xdo(string arguments)
+        internal static void Xdo(string arguments)
         {
             using (Process xdotool = Process.Start("xdotool", arguments))
             {

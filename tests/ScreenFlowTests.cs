@@ -1,4 +1,8 @@
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using PoniesVsDragons.GameStateManagement;
 using Xunit;
@@ -65,6 +69,49 @@ namespace PoniesVsDragons.Tests
             host.Press(Keys.Enter);
             // Down from Exit wraps back to Play Game.
             Assert.IsType<CharacterPickScreen>(host.TopScreen());
+        }
+
+        [Fact]
+        public void CursorReportsTheWheelTurnedSinceTheLastFrame()
+        {
+            host.ToMainMenu();
+            host.MoveMouse(640, 360);
+            host.Frames(2);
+            bool turned = false;
+            // The wheel turns inside a frame, and the next frame's cursor update reads it.
+            host.FramesUntil(() =>
+            {
+                if (!turned)
+                {
+                    turned = true;
+                    GameHost.Xdo("click 4");
+                    return false;
+                }
+                return host.Game.Cursor.WheelValue > 0;
+            }, 30);
+        }
+
+        [Fact]
+        public void MenuSoundsAreReleasedOnceTheyHavePlayed()
+        {
+            host.ToMainMenu();
+            AudioManager audio = AudioManager.GetInstance();
+            FieldInfo cues = typeof(AudioManager).GetField("cues", BindingFlags.NonPublic | BindingFlags.Instance);
+            Cue sound = host.Run(() =>
+            {
+                audio.PlaySoundControlled("menu_select");
+                return ((Queue<Cue>)cues.GetValue(audio)).Last();
+            });
+            host.FramesUntil(() => !((Queue<Cue>)cues.GetValue(audio)).Contains(sound), 300);
+            host.Run(() =>
+            {
+                AudioEngine engine = (AudioEngine)typeof(AudioManager)
+                    .GetField("audioEngine", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(audio);
+                IList playing = (IList)typeof(AudioEngine)
+                    .GetField("ActiveCues", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(engine);
+                Assert.True(sound.IsDisposed, "a finished sound was not disposed");
+                Assert.DoesNotContain(sound, playing.Cast<Cue>());
+            });
         }
 
         [Fact]

@@ -1,12 +1,18 @@
 /*
  * The rules beneath the unit jobs: the modifier factory, stun and fear, cooldown adjustment, the
- * health cap and oriented-box intersection.
+ * health cap, the maximum-health factor, oriented-box and ray intersection, skinned animation and
+ * the controllers' event streams.
  */
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using PoniesVsDragons.Abilities;
 using PoniesVsDragons.CollisionDetection;
+using PoniesVsDragons.InputHandling;
+using SkinnedModel;
 using Xunit;
 
 namespace PoniesVsDragons.Tests
@@ -143,6 +149,55 @@ namespace PoniesVsDragons.Tests
         }
 
         [Fact]
+        public void TargetedAttacksFireOnlyOnceTheirCooldownHasRunOut()
+        {
+            ModelManager models;
+            Hero hero = StartAsPony(out models);
+            host.Run(() =>
+            {
+                Tower tower = models.Towers.First(t => t.Owner == hero);
+                tower.AddAbility("Rocket");
+                foreach (Tuple<UnitModel, string> attack in new[] { Tuple.Create<UnitModel, string>(hero, "Hero Attack"),
+                    Tuple.Create<UnitModel, string>(tower, "Tower Attack"), Tuple.Create<UnitModel, string>(tower, "Rocket") })
+                {
+                    int before = models.Projectiles.Count;
+                    Ability ability = attack.Item1.Abilities[attack.Item2];
+                    ability.Activate(attack.Item1, models.EnemyHero, models);
+                    TimeSpan cooldown = ability.TimeToUse;
+                    ability.Activate(attack.Item1, models.EnemyHero, models);
+                    Assert.Equal(before + 1, models.Projectiles.Count);
+                    Assert.Equal(cooldown, ability.TimeToUse);
+                }
+            });
+        }
+
+        [Fact]
+        public void MaxHealthFactorScalesHealthAndGivesItBackWhenRemoved()
+        {
+            ModelManager models;
+            Hero hero = StartAsPony(out models);
+            MaxHealthModifier modifier = host.Run(() =>
+            {
+                hero.MaxHealth = 1001;
+                hero.Health = 501;
+                MaxHealthModifier added = new MaxHealthModifier(hero, 1.3f);
+                hero.AddModifier(added);
+                return added;
+            });
+            host.Frames(1);
+            host.Run(() =>
+            {
+                // The Hero Health upgrade's factor: 1001 becomes 1301.3, rounded.
+                Assert.Equal(1301, hero.MaxHealth);
+                Assert.InRange(hero.Health, 651.25f, 651.6f);
+                hero.Health = 651.3f;
+                modifier.Expire();
+                Assert.Equal(1001, hero.MaxHealth);
+                Assert.InRange(hero.Health, 500.99f, 501.01f);
+            });
+        }
+
+        [Fact]
         public void HealthNeverExceedsMaxHealthButMayFallBelowZero()
         {
             ModelManager models;
@@ -194,6 +249,107 @@ namespace PoniesVsDragons.Tests
             BoundingOrientedBox placed = mesh.Transform(2, Quaternion.CreateFromAxisAngle(Vector3.Up, MathHelper.PiOver2), new Vector3(100, 0, 0));
             Assert.True(placed.Intersects(ref cube));
             Assert.False(mesh.Transform(2, Quaternion.Identity, new Vector3(100, 0, 0)).Intersects(ref cube));
+        }
+
+        /// <summary>A unit-less model whose only mesh lies one unit along +X from its origin.</summary>
+        private Model OffsetMeshModel()
+        {
+            ModelMesh mesh = new ModelMesh(host.Game.GraphicsDevice, new List<ModelMeshPart>());
+            mesh.Name = "body";
+            mesh.BoundingSphere = new BoundingSphere(Vector3.UnitX, 0.5f);
+            return new Model(host.Game.GraphicsDevice, new List<ModelBone>(), new List<ModelMesh> { mesh });
+        }
+
+        [Fact]
+        public void RaysHitATurnedModelWhereItsMeshesAre()
+        {
+            host.ToMainMenu();
+            host.Run(() =>
+            {
+                // Scaled by 50 and turned a quarter round, the mesh sits 50 along -Z.
+                BasicModel turned = new BasicModel(OffsetMeshModel(), null, Vector3.Zero) { Facing = MathHelper.PiOver2 };
+                Assert.True(CollisionDetector.SlowIsColliding(new Ray(new Vector3(-500, 0, -50), Vector3.UnitX), turned));
+                Assert.False(CollisionDetector.SlowIsColliding(new Ray(new Vector3(-500, 0, 0), Vector3.UnitX), turned));
+            });
+        }
+
+        [Fact]
+        public void SkinnedAnimationPlaysOnWhileTheUnitKeepsStandingStill()
+        {
+            host.ToMainMenu();
+            host.Run(() =>
+            {
+                // One bone, lifted by 1 at 0.1 seconds into the one-second idle loop.
+                AnimationClip idle = new AnimationClip(TimeSpan.FromSeconds(1),
+                    new[] { new Keyframe(0, TimeSpan.FromSeconds(0.1), Matrix.CreateTranslation(0, 1, 0)) });
+                Model model = new Model(host.Game.GraphicsDevice, new List<ModelBone>(), new List<ModelMesh>());
+                model.Tag = new SkinningData(new Dictionary<string, AnimationClip> { { "idle", idle }, { "run", idle } },
+                    new[] { Matrix.Identity }, new[] { Matrix.Identity }, new[] { -1 });
+                BasicModel unit = new BasicModel(model, null, Vector3.Zero);
+                GameTime frame = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1 / 60.0));
+                for (int i = 0; i < 12; i++)
+                {
+                    unit.Update(frame);
+                }
+                AnimationPlayer player = (AnimationPlayer)typeof(BasicModel)
+                    .GetField("animationPlayer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(unit);
+                Assert.Equal(1f, player.GetSkinTransforms()[0].Translation.Y);
+            });
+        }
+
+        /// <summary>Runs at each faction, so the AI hero has Rainbow Laser once and Firebreath once.</summary>
+        [Theory]
+        [InlineData(Faction.PONY)]
+        [InlineData(Faction.DRAGON)]
+        public void HeroAIWithNothingLeftToTargetStillUpdates(Faction playerFaction)
+        {
+            ModelManager models = GameHost.Models(host.StartMatch(playerFaction));
+            host.Run(() =>
+            {
+                List<City> cities = models.Cities.ToList();
+                models.Cities.RemoveAll(c => c.Owner == models.PlayerHero);
+                try
+                {
+                    // Two seconds in, the AI looks for a target and finds no enemy city.
+                    new HeroAIController(models.EnemyHero, models).Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(2)));
+                }
+                finally
+                {
+                    models.Cities.Clear();
+                    models.Cities.AddRange(cities);
+                }
+            });
+        }
+
+        [Fact]
+        public void EveryControllerForwardsItsEventsToAllEvents()
+        {
+            ModelManager models;
+            Hero hero = StartAsPony(out models);
+            host.FramesUntil(() => models.Creeps.Any(), 600);
+            Dictionary<string, List<PoniesVsDragonsEventArgs.EventType>> seen = new Dictionary<string, List<PoniesVsDragonsEventArgs.EventType>>();
+            host.Run(() =>
+            {
+                Tower tower = models.Towers.First(t => t.Owner == hero);
+                Dictionary<string, IInputHandler> controllers = new Dictionary<string, IInputHandler>
+                {
+                    { "keyboard", hero.Controller }, { "hero AI", models.EnemyHero.Controller }, { "tower", tower.Controller },
+                    { "city", models.Cities.First(c => c.Owner == hero).Controller }, { "creep", models.Creeps.First().Controller },
+                };
+                foreach (KeyValuePair<string, IInputHandler> controller in controllers)
+                {
+                    List<PoniesVsDragonsEventArgs.EventType> events = seen[controller.Key] = new List<PoniesVsDragonsEventArgs.EventType>();
+                    controller.Value.AllEvents += (sender, e) => events.Add(e.Event);
+                }
+                // The enemy hero stands stunned in the tower's range.
+                Hero enemy = models.EnemyHero;
+                enemy.AddModifier(new StunModifier(enemy, TimeSpan.FromSeconds(60)));
+                enemy.Position = tower.Position + new Vector3(200, 0, 0);
+            });
+            host.HoldKey("4");
+            PoniesVsDragonsEventArgs.EventType ability = PoniesVsDragonsEventArgs.EventType.ABILITY;
+            host.FramesUntil(() => seen["keyboard"].Contains(ability) && seen["tower"].Contains(ability)
+                && seen["city"].Contains(ability) && seen["hero AI"].Any() && seen["creep"].Any(), 600);
         }
     }
 }

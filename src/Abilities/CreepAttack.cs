@@ -76,6 +76,10 @@ namespace PoniesVsDragons.Abilities
 
         public override void Activate(UnitModel activator, UnitModel target, ModelManager modelManager)
         {
+            if (timeToUse > TimeSpan.Zero)
+            {
+                return;
+            }
             // Set ability on cooldown
             timeToUse = Cooldown;
 

@@ -161,7 +161,7 @@ namespace PoniesVsDragons.Abilities
 				float range = OptionManager.GetInstance().Abilities[Name].Range;
 
 				modelManager.ParticleManager.AddParticleEffects("firebreath", activator.Position + offset,
-					activator.Facing, 10f, TimeSpan.FromSeconds(0.75));
+					angle, 10f, TimeSpan.FromSeconds(0.75));
 
 				//Give some of the variables to the class scope
 				this.activator = activator;

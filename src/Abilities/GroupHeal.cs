@@ -1,5 +1,6 @@
 #region Using Statements
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 using Microsoft.Xna.Framework;
@@ -45,10 +46,12 @@ namespace PoniesVsDragons.Abilities
         public override void Activate(UnitModel activator, ModelManager modelManager)
         {
             AbilityInfo info = OptionManager.GetInstance().Abilities[Name];
+            List<ModifierInfo> modifiers = info.Modifiers;
 
             if (activator.GetType() == typeof(Hero))
             {
-                info.Modifiers.Where(m => m.Type == "Heal").First().Value = (activator as Hero).AdditionalGroupHealHealth;
+                modifiers = info.Modifiers.Select(m => m.Type != "Heal" ? m : new ModifierInfo(m.Type, m.Duration,
+                    m.Value + (activator as Hero).AdditionalGroupHealHealth, m.Persistent, m.Tag)).ToList();
             }
             if (timeToUse <= TimeSpan.Zero)
             {
@@ -62,7 +65,7 @@ namespace PoniesVsDragons.Abilities
                     {
                         Vector3 distance = h.Position - activator.Position;
                         if (distance.Length() < info.Range)
-                            h.AddModifiers(info.Modifiers);
+                            h.AddModifiers(modifiers);
                     }
                 }
 
@@ -73,7 +76,7 @@ namespace PoniesVsDragons.Abilities
                         Vector3 distance = c.Position - activator.Position;
                         if (distance.Length() < info.Range)
                         {
-                            c.AddModifiers(info.Modifiers);
+                            c.AddModifiers(modifiers);
                         }
                     }
                 }
@@ -84,7 +87,7 @@ namespace PoniesVsDragons.Abilities
                         Vector3 distance = t.Position - activator.Position;
                         if (distance.Length() < info.Range)
                         {
-                            t.AddModifiers(info.Modifiers);
+                            t.AddModifiers(modifiers);
                         }
                     }
                 }

@@ -101,6 +101,10 @@ namespace PoniesVsDragons.Abilities
 
         public override void Activate(UnitModel activator, UnitModel target, ModelManager modelManager)
         {
+            if (timeToUse > TimeSpan.Zero)
+            {
+                return;
+            }
             AbilityInfo ability = OptionManager.GetInstance().Abilities[Name];
             Vector3 direction = target.Position - activator.Position;
             float facing = (float)Math.Atan2(direction.X, direction.Z);

@@ -143,8 +143,8 @@ namespace PoniesVsDragons.Abilities {
                 offset.Normalize();
 
                 forward = new Vector3(offset.Z, 0, -offset.X);
-                this.ray1 = new Ray(this.activator.Position + forward * 30, offset);
-                this.ray2 = new Ray(this.activator.Position - forward * 30, offset);
+                this.ray1 = new Ray(this.activator.Position + new Vector3(0, 70, 0) + forward * 30, offset);
+                this.ray2 = new Ray(this.activator.Position + new Vector3(0, 70, 0) - forward * 30, offset);
                 this.info = OptionManager.GetInstance().Abilities[Name];
                 this.modelManager = modelManager;
                 this.isFiring = true;

@@ -72,7 +72,7 @@ namespace PoniesVsDragons.Abilities
                     u.AddModifiers(abilityInfo.Modifiers);
                     u.AddModifiers(UpgradeManager.GetInstance().GetUpgradeModifiers(activator.Owner.Faction, typeof(Tower)).Where(m => m.Type == "Speed" || m.Type == "Stun" || m.Type == "Health").ToList());
                 };
-                Projectile p = new Projectile(AssetManager.GetModel("projectile"), modelManager, position, 
+                Projectile p = new Projectile(AssetManager.GetModel("rocket"), modelManager, position, 
                     activator.Facing, abilityInfo.Speed, abilityInfo.Range, activator.Owner, action);
                 modelManager.AddProjectile(p);
                 modelManager.ParticleManager.AddParticleEffects("rockettrail", TimeSpan.FromSeconds(.5), p, new Vector3(0, 0, 0));
@@ -81,11 +81,15 @@ namespace PoniesVsDragons.Abilities
         }
 
         /// <summary>
-        /// This overload aims at a target and restarts the cooldown without checking it, so
-        /// readiness is left to the caller.
+        /// This overload aims at a target; like the other, it fires only when the cooldown has run
+        /// out and then restarts it.
         /// </summary>
         public override void Activate(UnitModel activator, UnitModel target, ModelManager modelManager)
         {
+            if (this.timeToUse > TimeSpan.Zero)
+            {
+                return;
+            }
             this.timeToUse = Cooldown;
             AbilityInfo abilityInfo = OptionManager.GetInstance().Abilities[Name];
             Vector3 shift = target.Position - activator.Position;

@@ -96,7 +96,10 @@ namespace PoniesVsDragons.Abilities
 
         public override void Activate(UnitModel activator, UnitModel target, ModelManager modelManager)
         {
-            
+            if (timeToUse > TimeSpan.Zero)
+            {
+                return;
+            }
             timeToUse = Cooldown;
 
 

@@ -136,7 +136,7 @@ namespace PoniesVsDragons.CollisionDetection
                 if (!ignoreMeshes.ContainsKey(mesh1.Name))
                 {
                     BoundingSphere meshSphere = mesh1.BoundingSphere;
-                    meshSphere = meshSphere.Transform(Matrix.CreateScale(collidable.Scale) * Matrix.CreateTranslation(collidable.Position));
+                    meshSphere = meshSphere.Transform(Matrix.CreateScale(collidable.Scale) * Matrix.CreateRotationY(collidable.Facing) * Matrix.CreateTranslation(collidable.Position));
                     if (meshSphere.Intersects(ray).HasValue)
                         return true;
                 }

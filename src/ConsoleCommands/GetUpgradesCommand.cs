@@ -33,7 +33,7 @@ namespace PoniesVsDragons.ConsoleCommands
             if (arguments.Length == 1)
             {
                 Faction faction = arguments[0] == "player" ? modelManager.PlayerHero.Faction : modelManager.EnemyHero.Faction;
-                if (arguments.Length == 1)
+                if (arguments[0] == "player" || arguments[0] == "enemy")
                 {
                     result = "List of Upgrades:\n";
                     List<UpgradeInfo> upgrades = upgradeManager.GetUpgradesForFaction(faction);

@@ -133,11 +133,13 @@ namespace PoniesVsDragons.GameStateManagement
             if (x > dragonRect.X && x < dragonRect.X + dragonRect.Width && y > dragonRect.Y && y < dragonRect.Y + dragonRect.Height)
             {
                 OnSelect(Faction.DRAGON);
+                selected = true;
             }
 
             if (x > ponyRect.X && x < ponyRect.X + ponyRect.Width && y > ponyRect.Y && y < ponyRect.Y + ponyRect.Height)
             {
                 OnSelect(Faction.PONY);
+                selected = true;
             }
 
             return selected;

@@ -33,8 +33,9 @@ namespace PoniesVsDragons.GameStateManagement {
                 RightChild.Up = this;
 
                 if (RightChild.LeftChild != null && LeftChild.LeftChild != null) {
-                    RightChild.LeftChild.Left = LeftChild.LeftChild;
-                    LeftChild.LeftChild.Right = RightChild.LeftChild;
+                    DrawableUpgrade innerLeft = LeftChild.RightChild ?? LeftChild.LeftChild;
+                    RightChild.LeftChild.Left = innerLeft;
+                    innerLeft.Right = RightChild.LeftChild;
                 }
 
                 this.Down = LeftChild;

@@ -207,6 +207,7 @@ namespace PoniesVsDragons.GameStateManagement {
             foreach (DrawableUpgrade du in upgrades) {
                 UpgradeInfo info = du.HitTest(x, y);
                 if (info != null) {
+                    wasClicked = true;
                     if (UpgradeManager.GetInstance().PurchaseUpgrade(playerHero, info.Name)) {
                         audioManager.PlaySoundControlled("menu_select");
                         modelManager.AddUpgradeToExistingUnits(info, info.UnitType);

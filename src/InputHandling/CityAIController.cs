@@ -16,6 +16,7 @@ namespace PoniesVsDragons.InputHandling
         {
             this.unit = unit;
             this.modelManager = modelManager;
+            SubscribeToAllEvents();
         }
 
         public void Update(GameTime gameTime)

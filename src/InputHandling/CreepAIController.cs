@@ -33,6 +33,7 @@ namespace PoniesVsDragons.InputHandling
 
             timeToChangeTarget = TimeSpan.FromSeconds(1);
             timeSinceLastTargetChange = timeToChangeTarget;
+            SubscribeToAllEvents();
         }
         public void Update(GameTime gameTime)
         {

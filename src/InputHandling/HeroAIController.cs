@@ -47,6 +47,7 @@ namespace PoniesVsDragons.InputHandling
             this.timeToCheckForUpgrades = TimeSpan.FromSeconds(3);
 
             this.r = new Random();
+            this.SubscribeToAllEvents();
         }
 
         /// <summary>
@@ -113,7 +114,7 @@ namespace PoniesVsDragons.InputHandling
                 }
             }
 
-            if (unit.CanUseAbility("Rainbow Laser"))
+            if (target != null && unit.CanUseAbility("Rainbow Laser"))
             {
                 Vector3 toTarget = target.Position - unit.Position;
                 if (toTarget.Length() < OptionManager.GetInstance().Abilities["rainbow laser"].Range)
@@ -122,7 +123,7 @@ namespace PoniesVsDragons.InputHandling
                 }
             }
 
-            if (unit.CanUseAbility("Firebreath"))
+            if (target != null && unit.CanUseAbility("Firebreath"))
             {
                 Vector3 toTarget = target.Position - unit.Position;
                 if (toTarget.Length() < OptionManager.GetInstance().Abilities["firebreath"].Range)

@@ -20,6 +20,7 @@ namespace PoniesVsDragons.InputHandling
             this.modelManager = modelManager;
             this.timeToChangeTarget = TimeSpan.FromSeconds(1);
             this.timeSinceLastTargetChange = timeToChangeTarget;
+            SubscribeToAllEvents();
         }
 
         public void Update(GameTime gameTime)

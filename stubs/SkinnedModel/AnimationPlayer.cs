@@ -4,7 +4,6 @@
  * clip time on, applies every keyframe passed since the last Update to the bones' local transforms,
  * then rebuilds each bone's world transform (local times parent's world, the root under the given root
  * transform) and skin transform (inverse bind pose times world) for SkinnedEffect.SetBoneTransforms.
- * BasicModel calls StartClip every frame, so starting the clip that is already playing changes nothing.
  */
 using System;
 using System.Collections.Generic;
@@ -41,14 +40,18 @@ namespace SkinnedModel
         }
 
         /// <summary>
-        /// Plays clip from its start, unless it is the clip already playing, which keeps playing.
+        /// The clip StartClip last started.
+        /// </summary>
+        public AnimationClip CurrentClip
+        {
+            get { return currentClip; }
+        }
+
+        /// <summary>
+        /// Plays clip from its start.
         /// </summary>
         public void StartClip(AnimationClip clip)
         {
-            if (clip == currentClip)
-            {
-                return;
-            }
             currentClip = clip;
             Rewind();
         }
