@@ -407,8 +407,8 @@ namespace PoniesVsDragons
                 c.Update(gameTime);
             }
 
-            // Creeps are pushed one after another, so no creep moves while another reads its
-            // position, against the other creeps, towers, cities, living heroes and walls.
+            // Creeps are pushed one after another, so none moves while another reads its position,
+            // out of the other creeps, towers, cities, living heroes and walls.
             creeps.ForEach((creep) =>
                 {
                     CollisionDetection.CollisionDetector.PushFromColliders(creep, creeps.Where(c => c != creep));
