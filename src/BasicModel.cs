@@ -75,10 +75,10 @@ namespace PoniesVsDragons
         /// <param name="gameTime">The game time.</param>
         public virtual void Update(GameTime gameTime)
         {
-            float maxFacing = OptionManager.GetInstance().Units.MaxRotationSpeed;
+            float maxRotationSpeed = OptionManager.GetInstance().Units.MaxRotationSpeed;
 
             //Mod the actual facing by 2 Pi to prevent it from constantly increasing.
-            if (actualFacing > 2.0f * MathHelper.Pi)
+            if (actualFacing > MathHelper.TwoPi)
             {
                 actualFacing -= MathHelper.TwoPi;
             }
@@ -94,19 +94,19 @@ namespace PoniesVsDragons
             }
 
             // If desiredFacing and actualFacing are approximately equal
-            if (desiredFacing - maxFacing < actualFacing &&
-                desiredFacing + maxFacing > actualFacing)
+            if (desiredFacing - maxRotationSpeed < actualFacing &&
+                desiredFacing + maxRotationSpeed > actualFacing)
             {
                 actualFacing = desiredFacing;
             } // Rotate actualFacing to desiredFacing
             else if
                 (desiredFacing < actualFacing)
                 {
-                    actualFacing -= maxFacing;
+                    actualFacing -= maxRotationSpeed;
                 }
                 else
                 {
-                    actualFacing += maxFacing;
+                    actualFacing += maxRotationSpeed;
                 }
 
             // If they've stopped moving

@@ -17,7 +17,7 @@ namespace PoniesVsDragons
         /// The Duration in ModifierInfo is taken as seconds.
         /// </summary>
         public StunModifier(UnitModel unit, ModifierInfo info)
-            : this(unit, TimeSpan.FromSeconds((double)info.Duration))
+            : this(unit, TimeSpan.FromSeconds(info.Duration))
         {
         }
         protected override void OnAdd()

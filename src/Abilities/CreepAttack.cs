@@ -42,8 +42,8 @@ namespace PoniesVsDragons.Abilities
 
                 // Calculate projectile direction
                 Vector3 direction = new Vector3();
-                direction.X = (float)Math.Sin((double)activator.Facing) * 70;
-                direction.Z = (float)Math.Cos((double)activator.Facing) * 70;
+                direction.X = (float)Math.Sin(activator.Facing) * 70;
+                direction.Z = (float)Math.Cos(activator.Facing) * 70;
                 direction.Y = 80;
 
                 var projectileBoost = activator.Modifiers.Where(m => m is AbilityDamageModifier)
@@ -88,7 +88,7 @@ namespace PoniesVsDragons.Abilities
             // Calculate projectile direction
             Vector3 direction = target.Position - activator.Position;
             float facing = (float)Math.Atan2(direction.X, direction.Z);
-            Vector3 offsetDirection = new Vector3((float)Math.Sin((double)facing) * 70, 80, (float)Math.Cos((double)facing) * 70);
+            Vector3 offsetDirection = new Vector3((float)Math.Sin(facing) * 70, 80, (float)Math.Cos(facing) * 70);
 
             var projectileBoost = activator.Modifiers.Where(m => m is AbilityDamageModifier)
                     .Cast<AbilityDamageModifier>().Where(m => m.Ability == Name);

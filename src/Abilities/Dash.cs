@@ -20,7 +20,7 @@ namespace PoniesVsDragons.Abilities {
         }
 
         public override System.TimeSpan Cooldown {
-            get { return TimeSpan.FromSeconds((double)OptionManager.GetInstance().Abilities[Name].Cooldown); }
+            get { return TimeSpan.FromSeconds(OptionManager.GetInstance().Abilities[Name].Cooldown); }
         }
 
         public override System.TimeSpan TimeToUse { get { return timeToUse; } }
@@ -47,11 +47,11 @@ namespace PoniesVsDragons.Abilities {
 
                 activator.AddModifiers(OptionManager.GetInstance().Abilities[Name].Modifiers);
                 modelManager.ParticleManager.AddParticleEffects("lightsplash",
-                    TimeSpan.FromSeconds((double)OptionManager.GetInstance().Abilities[Name].Modifiers[0].Duration),
+                    TimeSpan.FromSeconds(OptionManager.GetInstance().Abilities[Name].Modifiers[0].Duration),
                     activator, offset);
 
                 modelManager.ParticleManager.AddParticleEffects("dashtrail",
-                    TimeSpan.FromSeconds((double)OptionManager.GetInstance().Abilities[Name].Modifiers[0].Duration),
+                    TimeSpan.FromSeconds(OptionManager.GetInstance().Abilities[Name].Modifiers[0].Duration),
                     activator, offset);
             }
         }

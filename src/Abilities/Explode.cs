@@ -111,10 +111,10 @@ namespace PoniesVsDragons.Abilities
                 // Calculate breath origin
                 Vector3 direction = target.Position - activator.Position;
                 float facing = (float)Math.Atan2(direction.X, direction.Z);
-                Vector3 offsetDirection = new Vector3((float)Math.Sin((double)facing) * 70, 80, (float)Math.Cos((double)facing) * 70);
+                Vector3 offsetDirection = new Vector3((float)Math.Sin(facing) * 70, 80, (float)Math.Cos(facing) * 70);
                 origin = activator.Position;
-                origin.X += (float)Math.Sin((double)facing) * 200;
-                origin.Z += (float)Math.Cos((double)facing) * 200;
+                origin.X += (float)Math.Sin(facing) * 200;
+                origin.Z += (float)Math.Cos(facing) * 200;
                 
                 // Get units in range
                 float range = OptionManager.GetInstance().Abilities[Name].Range;

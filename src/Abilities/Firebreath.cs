@@ -59,13 +59,11 @@ namespace PoniesVsDragons.Abilities
 					//calculate damage multipliers
 					var damageModifiers = activator.Modifiers.Where(m => m is AbilityDamageModifier)
 															 .Cast<AbilityDamageModifier>()
-															 .Where(m => m.Ability == "firebreath");
+															 .Where(m => m.Ability == Name);
 					float damageMod = 1.0f;
 
 					if (damageModifiers.Count() > 0)
 						damageMod = damageModifiers.Select(m => m.Value).Aggregate((i, j) => i*j);
-
-					float damage = info.Modifiers[0].Value;
 
 					//damage the enemies
 					foreach (Creep c in modelManager.Creeps.Where(c => c.Owner != activator.Owner))
@@ -157,8 +155,6 @@ namespace PoniesVsDragons.Abilities
 				origin = activator.Position;
 				origin.X += (float)Math.Sin(angle) * 200;
 				origin.Z += (float)Math.Cos(angle) * 200;
-
-				float range = OptionManager.GetInstance().Abilities[Name].Range;
 
 				modelManager.ParticleManager.AddParticleEffects("firebreath", activator.Position + offset,
 					angle, 10f, TimeSpan.FromSeconds(0.75));

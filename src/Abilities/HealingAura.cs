@@ -36,13 +36,12 @@ namespace PoniesVsDragons.Abilities {
         }
 
         public override void Activate(UnitModel activator, ModelManager modelManager) {
-            AbilityInfo ai = PoniesVsDragons.OptionManager.GetInstance().Abilities[this.Name];
+            AbilityInfo abilityInfo = PoniesVsDragons.OptionManager.GetInstance().Abilities[this.Name];
             if (base.timeToUse <= TimeSpan.Zero) { //We're off cooldown!
                 base.timeToUse = this.Cooldown;
-                foreach (Hero more in modelManager.Heroes) {
-                    if (more.Owner == activator.Owner && (more.Position - activator.Position).Length() < ai.Range) {
-                        OvertimeHealthModifier ohm = new OvertimeHealthModifier(more, TimeSpan.FromSeconds(ai.Cooldown), ai.Modifiers[0].Value, false);
-                        more.AddModifier(ohm);
+                foreach (Hero hero in modelManager.Heroes) {
+                    if (hero.Owner == activator.Owner && (hero.Position - activator.Position).Length() < abilityInfo.Range) {
+                        hero.AddModifier(new OvertimeHealthModifier(hero, TimeSpan.FromSeconds(abilityInfo.Cooldown), abilityInfo.Modifiers[0].Value, false));
                     }
                 }
             }

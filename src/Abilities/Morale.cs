@@ -16,7 +16,7 @@ namespace PoniesVsDragons.Abilities {
         }
 
         public override System.TimeSpan Cooldown {
-            get { return TimeSpan.FromSeconds((double)OptionManager.GetInstance().Abilities[Name].Cooldown); }
+            get { return TimeSpan.FromSeconds(OptionManager.GetInstance().Abilities[Name].Cooldown); }
         }
 
         public override System.TimeSpan TimeToUse { get { return timeToUse; } }
@@ -36,7 +36,7 @@ namespace PoniesVsDragons.Abilities {
                 foreach (Creep c in modelManager.Creeps.Where(c => c.Owner == activator.Owner)) {
                     foreach (Ability ability in c.Abilities.Values) {
                         c.AddModifier(new AbilityDamageModifier(c,
-                            TimeSpan.FromSeconds((double)info.Cooldown),
+                            TimeSpan.FromSeconds(info.Cooldown),
                             info.Modifiers[0].Value,
                             ability.Name,
                             false));

@@ -30,7 +30,7 @@ namespace PoniesVsDragons.Abilities {
         }
 
         public override System.TimeSpan Cooldown {
-            get { return TimeSpan.FromSeconds((double)OptionManager.GetInstance().Abilities[Name].Cooldown); }
+            get { return TimeSpan.FromSeconds(OptionManager.GetInstance().Abilities[Name].Cooldown); }
         }
 
         public override System.TimeSpan TimeToUse { get { return timeToUse; } }
@@ -95,7 +95,7 @@ namespace PoniesVsDragons.Abilities {
                 #endregion
 
                 timeToUse = AdjustedTimeToUse(activator);
-                Vector3 offset = new Vector3(), forward;
+                Vector3 offset = new Vector3(), side;
 
                 offset.X = (float)Math.Sin(activator.Facing) * 70;
                 offset.Z = (float)Math.Cos(activator.Facing) * 70;
@@ -108,9 +108,9 @@ namespace PoniesVsDragons.Abilities {
 
                 offset.Y = 0;
                 offset.Normalize();
-                forward = new Vector3(offset.Z, 0, -offset.X);
-                this.ray1 = new Ray(this.activator.Position + new Vector3(0, 70, 0) + forward * 30, offset);
-                this.ray2 = new Ray(this.activator.Position + new Vector3(0, 70, 0) - forward * 30, offset);
+                side = new Vector3(offset.Z, 0, -offset.X);
+                this.ray1 = new Ray(this.activator.Position + new Vector3(0, 70, 0) + side * 30, offset);
+                this.ray2 = new Ray(this.activator.Position + new Vector3(0, 70, 0) - side * 30, offset);
                 this.info = OptionManager.GetInstance().Abilities[Name];
                 this.modelManager = modelManager;
                 this.isFiring = true;
@@ -130,7 +130,7 @@ namespace PoniesVsDragons.Abilities {
                 #endregion
 
                 timeToUse = AdjustedTimeToUse(activator);
-                Vector3 direction, forward;
+                Vector3 direction, side;
 
                 direction = target.Position - activator.Position;
                 float facing = (float)Math.Atan2(direction.X, direction.Z);
@@ -142,9 +142,9 @@ namespace PoniesVsDragons.Abilities {
                 offset.Y = 0;
                 offset.Normalize();
 
-                forward = new Vector3(offset.Z, 0, -offset.X);
-                this.ray1 = new Ray(this.activator.Position + new Vector3(0, 70, 0) + forward * 30, offset);
-                this.ray2 = new Ray(this.activator.Position + new Vector3(0, 70, 0) - forward * 30, offset);
+                side = new Vector3(offset.Z, 0, -offset.X);
+                this.ray1 = new Ray(this.activator.Position + new Vector3(0, 70, 0) + side * 30, offset);
+                this.ray2 = new Ray(this.activator.Position + new Vector3(0, 70, 0) - side * 30, offset);
                 this.info = OptionManager.GetInstance().Abilities[Name];
                 this.modelManager = modelManager;
                 this.isFiring = true;

@@ -55,15 +55,15 @@ namespace PoniesVsDragons.Abilities
                 // name, which has the form name_creep.
                 audioManager.PlaySoundControlled(info.SoundName[(activator.Owner.Faction.ToString().ToLower())]);
                 string type = string.Format("{0}_creep", activator.Owner.Faction.ToString().ToLower());
-                int wisdomCreeps = 0;
+                int extraCreeps = 0;
                 // Only an activator whose exact runtime type is City adds its ExtraCreeps; a
                 // subclass of City would not pass this test.
                 if (activator.GetType() == typeof(City))
                 {
-                    wisdomCreeps = (activator as City).ExtraCreeps;
+                    extraCreeps = (activator as City).ExtraCreeps;
                 }
                 // For example, a Quantity of 3 and ExtraCreeps of 2 spawn five creeps.
-                for (int k = 0; k < info.Quantity + wisdomCreeps; k++)
+                for (int k = 0; k < info.Quantity + extraCreeps; k++)
                 {
                     // Each creep gets its own random offset from 0 up to 20 units on X and on Z,
                     // never negative, so creeps land on the positive X and Z side of the

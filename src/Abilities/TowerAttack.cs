@@ -109,7 +109,7 @@ namespace PoniesVsDragons.Abilities
             float facing = (float)Math.Atan2(direction.X, direction.Z);
 
             // Create modifier
-            IEnumerable<AbilityDamageModifier> abilityModifiers = activator.Modifiers.Where(m => m is AbilityDamageModifier).Cast<AbilityDamageModifier>().Where(m => m.Ability == "tower attack");
+            IEnumerable<AbilityDamageModifier> abilityModifiers = activator.Modifiers.Where(m => m is AbilityDamageModifier).Cast<AbilityDamageModifier>().Where(m => m.Ability == Name);
             float attackModifier = 1;
             if (abilityModifiers.Count() > 0)
             {

@@ -110,16 +110,16 @@ namespace PoniesVsDragons.CollisionDetection
 
                 if (!ignoreMeshes.ContainsKey(mesh1.Name))
                 {
-                    BoundingOrientedBox meshSphere = BoundingOrientedBox.CreateFromBoundingBox(GetMeshBox(mesh1));
-                    meshSphere = meshSphere.Transform(collidable1.Scale, Quaternion.CreateFromAxisAngle(Vector3.Up, collidable1.Facing), collidable1.Position);
+                    BoundingOrientedBox meshBox = BoundingOrientedBox.CreateFromBoundingBox(GetMeshBox(mesh1));
+                    meshBox = meshBox.Transform(collidable1.Scale, Quaternion.CreateFromAxisAngle(Vector3.Up, collidable1.Facing), collidable1.Position);
                     foreach (ModelMesh mesh2 in collidable2.CollisionMeshes)
                     {
 
                         if (!ignoreMeshes.ContainsKey(mesh2.Name))
                         {
-                            BoundingOrientedBox meshSphere2 = BoundingOrientedBox.CreateFromBoundingBox(GetMeshBox(mesh2));
-                            meshSphere2 = meshSphere2.Transform(collidable2.Scale, Quaternion.CreateFromAxisAngle(Vector3.Up, collidable2.Facing), collidable2.Position);
-                            if (meshSphere.Intersects(ref meshSphere2))
+                            BoundingOrientedBox meshBox2 = BoundingOrientedBox.CreateFromBoundingBox(GetMeshBox(mesh2));
+                            meshBox2 = meshBox2.Transform(collidable2.Scale, Quaternion.CreateFromAxisAngle(Vector3.Up, collidable2.Facing), collidable2.Position);
+                            if (meshBox.Intersects(ref meshBox2))
                                 return true;
                         }
                     }
