@@ -21,7 +21,7 @@ namespace PoniesVsDragons
         Cue bgm;
 
         private AudioListener listener = new AudioListener();
-        private Vector3 offset = new Vector3(-1.0f, 1.0f, 1.0f);
+        private Vector3 positionScale = new Vector3(-1.0f, 1.0f, 1.0f);
 
         Dictionary<string, string> soundDictionary;
 
@@ -59,14 +59,14 @@ namespace PoniesVsDragons
         public void PlaySoundControlled(String audioName, Vector3 emitterPos)
         {
             Cue cueInstance = soundBank.GetCue(soundDictionary[audioName]);
-            cueInstance.Apply3D(listener, new AudioEmitter { Position = emitterPos * offset });
+            cueInstance.Apply3D(listener, new AudioEmitter { Position = emitterPos * positionScale });
             cueInstance.Play();
             cues.Enqueue(cueInstance);
         }
 
         public void SetListenerLocation(Vector3 listenerPos)
         {
-           listener.Position = listenerPos * offset;
+           listener.Position = listenerPos * positionScale;
         }
 
 

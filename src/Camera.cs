@@ -12,7 +12,7 @@ namespace PoniesVsDragons
         private Vector3 position, target;
 
         // field of view angle in degrees
-        private float elevationAngle;
+        private float fieldOfView;
 
         // camera matrices
         private Matrix view, projection;
@@ -25,7 +25,7 @@ namespace PoniesVsDragons
         {
             position = new Vector3(100, 100, 0);
             target = new Vector3(0, 0, 0);
-            elevationAngle = 60;
+            fieldOfView = 60;
             this.graphics = graphics;
 
             RebuildMatrices();
@@ -37,7 +37,7 @@ namespace PoniesVsDragons
             view = Matrix.CreateLookAt(position, target, Vector3.Up);
 
             // rebuild the projection matrix
-            projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians( elevationAngle ),
+            projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians( fieldOfView ),
                 graphics.Viewport.AspectRatio, 5f, 10000f);
         }
 

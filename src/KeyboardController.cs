@@ -54,7 +54,6 @@ namespace PoniesVsDragons {
                     this.FireQuitLevel(gameTime);
                 }
 
-                Vector2 delta = Vector2.Zero;
                 MouseState current = Mouse.GetState();
 
                 Ray ray = cursor.CalculateCursorRay(camera.Projection, camera.View);
@@ -66,7 +65,7 @@ namespace PoniesVsDragons {
                 }
                 Vector3 pos = ray.Position + (ray.Direction * distance.Value * 0.85f);
 
-                delta = new Vector2( pos.X - unit.Position.X, pos.Z - unit.Position.Z);
+                Vector2 delta = new Vector2( pos.X - unit.Position.X, pos.Z - unit.Position.Z);
                 if (delta != Vector2.Zero)
                 {
                     delta.Normalize();
@@ -152,23 +151,23 @@ namespace PoniesVsDragons {
             this.MoveUnit(this, e);
         }
         private void FireUseAbility(GameTime gameTime, Keys key) {
-            string header = "";
+            string abilityName = "";
             switch (key)
             {
                 case Keys.Space:
-                    header = "Hero Attack";
+                    abilityName = "Hero Attack";
                     break;
                 case Keys.D1:
-                    header = "Build Tower";
+                    abilityName = "Build Tower";
                     break;
                 case Keys.D2:
                     if (unit.CanUseAbility("Rainbow Laser"))
                     {
-                        header = "Rainbow Laser";
+                        abilityName = "Rainbow Laser";
                     }
                     else if (unit.CanUseAbility("Firebreath"))
                     {
-                        header = "Firebreath";
+                        abilityName = "Firebreath";
                     }
                     else
                     {
@@ -179,11 +178,11 @@ namespace PoniesVsDragons {
                 case Keys.D3:
                     if (unit.CanUseAbility("Group Heal"))
                     {
-                        header = "Group Heal";
+                        abilityName = "Group Heal";
                     }
                     else if (unit.CanUseAbility("Roar"))
                     {
-                        header = "Roar";
+                        abilityName = "Roar";
                     }
                     else
                     {
@@ -192,11 +191,11 @@ namespace PoniesVsDragons {
                     
                     break;
                 case Keys.D4:
-                    header = "Dash";
+                    abilityName = "Dash";
                     break;
             }
             PoniesVsDragonsEventArgs e = new PoniesVsDragonsEventArgs(gameTime,
-                PoniesVsDragonsEventArgs.EventType.ABILITY, header);
+                PoniesVsDragonsEventArgs.EventType.ABILITY, abilityName);
             if (UseAbility != null)
             {
                 this.UseAbility(this, e);

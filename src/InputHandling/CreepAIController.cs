@@ -51,7 +51,7 @@ namespace PoniesVsDragons.InputHandling
                 Vector3 delta = target.Position - unit.Position;
                 if ((delta).Length() < (OptionManager.GetInstance().Abilities["creep attack"].Range) && unit.CanUseAbility("Creep Attack")) 
                 {
-                    float desiredFacing = (float)Math.Atan2((double)(target.Position.X - unit.Position.X), (double)(target.Position.Z - unit.Position.Z));
+                    float desiredFacing = (float)Math.Atan2(target.Position.X - unit.Position.X, target.Position.Z - unit.Position.Z);
                     if (desiredFacing > (unit.Facing - 0.01f) && desiredFacing < (unit.Facing + 0.01f))
                     {
                         FireUseAbility(gameTime, "Creep Attack");
@@ -89,11 +89,10 @@ namespace PoniesVsDragons.InputHandling
         /// </summary>
         private bool TowerInFront()
         {
-            Vector3 directionVector;
-            directionVector = new Vector3();
+            Vector3 directionVector = new Vector3();
 
-            directionVector.X = (float)(Math.Sin((double)(unit.Facing)) * 70);
-            directionVector.Z = (float)Math.Cos((double)(unit.Facing)) * 70f;
+            directionVector.X = (float)(Math.Sin(unit.Facing) * 70);
+            directionVector.Z = (float)Math.Cos(unit.Facing) * 70f;
             
             Vector3 translatedDirectionVector = unit.Position + directionVector;
 

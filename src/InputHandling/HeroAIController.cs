@@ -105,10 +105,10 @@ namespace PoniesVsDragons.InputHandling
 
             if (unit.CanUseAbility("Roar"))
             {
-                int numDragons = modelManager.Creeps.Where(c => c.Owner != unit.Owner)
+                int nearbyEnemyCreeps = modelManager.Creeps.Where(c => c.Owner != unit.Owner)
                     .Where(c => (c.Position - unit.Position).Length() < OptionManager.GetInstance().Abilities["roar"].Range)
                     .Count();
-                if (numDragons >= 3)
+                if (nearbyEnemyCreeps >= 3)
                 {
                     this.FireUseAbility(gameTime, "Roar");
                 }
@@ -270,39 +270,39 @@ namespace PoniesVsDragons.InputHandling
 
         private void ChooseTarget()
         {
-            UnitModel toB = modelManager.Heroes.Where(h => h.Owner != unit.Owner)
+            UnitModel closestEnemy = modelManager.Heroes.Where(h => h.Owner != unit.Owner)
                 .OrderBy(h => (h.Position - unit.Position).Length()).FirstOrDefault();
-            if (toB != null)
+            if (closestEnemy != null)
             {
-                Vector3 toHero = toB.Position - unit.Position;
+                Vector3 toHero = closestEnemy.Position - unit.Position;
                 // Engage!
                 if (toHero.Length() < this.RANGE)
                 {
-                    this.target = toB;
+                    this.target = closestEnemy;
                     return;
                 }
             }
 
-            toB = modelManager.Towers.Where(t => t.Owner != unit.Owner)
+            closestEnemy = modelManager.Towers.Where(t => t.Owner != unit.Owner)
                 .OrderBy(t => (t.Position - unit.Position).Length()).FirstOrDefault();
-            if (toB != null)
+            if (closestEnemy != null)
             {
-                Vector3 toTower = toB.Position - unit.Position;
+                Vector3 toTower = closestEnemy.Position - unit.Position;
                 if (toTower.Length() < this.RANGE)
                 {
-                    this.target = toB;
+                    this.target = closestEnemy;
                     return;
                 }
             }
 
-            toB = modelManager.Creeps.Where(c => c.Owner != unit.Owner)
+            closestEnemy = modelManager.Creeps.Where(c => c.Owner != unit.Owner)
                 .OrderBy(c => (c.Position - unit.Position).Length()).FirstOrDefault();
             // Engage!
-            if (toB != null)
+            if (closestEnemy != null)
             {
-                if ((toB.Position - unit.Position).Length() < this.RANGE)
+                if ((closestEnemy.Position - unit.Position).Length() < this.RANGE)
                 {
-                    this.target = toB;
+                    this.target = closestEnemy;
                     return;
                 }
             }
