@@ -204,13 +204,12 @@ namespace PoniesVsDragons
         private void InitializeAndLoadClutter()
         {
             Random random = new Random();
-            int lowCount = 0;
-            while (lowCount < options.Scene.NumberOfTrees)
+            int treeAttempts = 0;
+            while (treeAttempts < options.Scene.NumberOfTrees)
             {
-                SceneOptions opts = options.Scene;
                 // NextDouble is in [0, 1), so with MapWidth 8000 and MapHalfWidth 4000, X spans
                 // -4000 up to just under 4000; Z is drawn the same way from the height values.
-                Vector3 loc = new Vector3((float)(opts.MapWidth * random.NextDouble() - options.Scene.MapHalfWidth), 0, (float)(options.Scene.MapHeight * random.NextDouble() - options.Scene.MapHalfHeight));
+                Vector3 loc = new Vector3((float)(options.Scene.MapWidth * random.NextDouble() - options.Scene.MapHalfWidth), 0, (float)(options.Scene.MapHeight * random.NextDouble() - options.Scene.MapHalfHeight));
                 BasicModel tree = new BasicModel(AssetManager.GetModel("dragon_tree"), this, loc);
                 if (Vector3.Distance(tree.Position, options.Scene.MapTopLeftCorner) < options.Scene.ClutterRadius ||
                     Vector3.Distance(tree.Position, options.Scene.MapBottomRightCorner) < options.Scene.ClutterRadius)  //Only add it if it is in general map bounds. This is to speed up the collision detection.
@@ -231,14 +230,13 @@ namespace PoniesVsDragons
                         clutterCollidable.Add(tree);
                     }
                 }
-                lowCount++;
+                treeAttempts++;
             }
 
-            int highCount =0;
-            while (highCount < options.Scene.NumberOfPlants)
+            int plantAttempts =0;
+            while (plantAttempts < options.Scene.NumberOfPlants)
             {
-                SceneOptions opts = options.Scene;
-                Vector3 loc = new Vector3((float)(opts.MapWidth*random.NextDouble() - options.Scene.MapHalfWidth), 0, (float)(options.Scene.MapHeight*random.NextDouble() - options.Scene.MapHalfHeight));
+                Vector3 loc = new Vector3((float)(options.Scene.MapWidth*random.NextDouble() - options.Scene.MapHalfWidth), 0, (float)(options.Scene.MapHeight*random.NextDouble() - options.Scene.MapHalfHeight));
                 BasicModel plant = new BasicModel(AssetManager.GetModel("plant"), this, loc);
                 // Plants get a random rotation in [0, 2π).
                 plant.Facing = ((float)random.NextDouble() * MathHelper.TwoPi);
@@ -252,7 +250,7 @@ namespace PoniesVsDragons
                         clutterNoncollidable.Add(plant);
                     }
                 }
-                highCount++;
+                plantAttempts++;
             }
         }
 
@@ -382,10 +380,9 @@ namespace PoniesVsDragons
                 CollisionDetection.CollisionDetector.PushFromColliders(h, towers.ToList<IEntity>());
                 CollisionDetection.CollisionDetector.PushFromColliders(h, clutterCollidable.ToList<IEntity>());
                 CollisionDetection.CollisionDetector.PushFromColliders(h, walls.ToList<IEntity>());
-                var copyOfHero = h;
                 // The filter leaves this hero out so it is not pushed from its own bounds; with
                 // both heroes alive it yields just the other one.
-                CollisionDetection.CollisionDetector.PushFromColliders(h, heroes.Where(x => x != copyOfHero).ToList<IEntity>());
+                CollisionDetection.CollisionDetector.PushFromColliders(h, heroes.Where(x => x != h).ToList<IEntity>());
 
                 // Pickups are collected only by living heroes, since this runs inside the loop
                 // over heroes.
@@ -421,7 +418,7 @@ namespace PoniesVsDragons
             // Iterates a snapshot. If a controller's update adds a unit through AddCreep or
             // AddTower, that appends to controllers, and a foreach over the live list would then
             // throw InvalidOperationException.
-            List<IInputHandler> controllersCopy = controllers.ToList<IInputHandler>();
+            List<IInputHandler> controllersCopy = controllers.ToList();
             foreach (IInputHandler contr in controllersCopy)
             {
                 contr.Update(gameTime);
@@ -587,8 +584,7 @@ namespace PoniesVsDragons
         /// </summary>
         public bool IsPlayerHeroSide(Vector3 modelPos)
         {
-            SceneOptions opts = options.Scene;
-            return (opts.MapBottomRightCorner.X - options.Scene.MapTopLeftCorner.X) * 
+            return (options.Scene.MapBottomRightCorner.X - options.Scene.MapTopLeftCorner.X) * 
                    (modelPos.Z - options.Scene.MapTopLeftCorner.Z) -
                    (options.Scene.MapBottomRightCorner.Z - options.Scene.MapTopLeftCorner.Z) * (modelPos.X - options.Scene.MapTopLeftCorner.X) > 0;
         }
@@ -621,10 +617,10 @@ namespace PoniesVsDragons
         /// </summary>
         public bool AddCity(City city)
         {
-            IInputHandler willController = new CityAIController(city, this);
-            city.Controller = willController;
-            controllers.Add(willController);
-            willController.UseAbility += city.UseAbility;
+            IInputHandler cityController = new CityAIController(city, this);
+            city.Controller = cityController;
+            controllers.Add(cityController);
+            cityController.UseAbility += city.UseAbility;
             city.AddModifier(new OvertimeHealthModifier(city, TimeSpan.Zero, 10f, true));
             cities.Add(city);
             return true;
@@ -756,24 +752,24 @@ namespace PoniesVsDragons
             
             // Only cities, creeps and towers whose Owner differs from the projectile's Owner are
             // candidates. The first colliding city, then creep, then tower is taken.
-            var onCollision = CollisionDetection.CollisionDetector.SlowGetColliding(p, cities.Where(c => c.Owner != p.Owner)) as UnitModel;
-            if (onCollision != null)
+            var hitUnit = CollisionDetection.CollisionDetector.SlowGetColliding(p, cities.Where(c => c.Owner != p.Owner)) as UnitModel;
+            if (hitUnit != null)
             {
-                p.OnCollision(onCollision);
+                p.OnCollision(hitUnit);
                 p.Expired = true; 
                 return;
             }
-            onCollision = CollisionDetection.CollisionDetector.SlowGetColliding(p, creeps.Where(c => c.Owner != p.Owner)) as UnitModel;
-            if (onCollision != null)
+            hitUnit = CollisionDetection.CollisionDetector.SlowGetColliding(p, creeps.Where(c => c.Owner != p.Owner)) as UnitModel;
+            if (hitUnit != null)
             {
-                p.OnCollision(onCollision);
+                p.OnCollision(hitUnit);
                 p.Expired = true; 
                 return;
             }
-            onCollision = CollisionDetection.CollisionDetector.SlowGetColliding(p, towers.Where(t => t.Owner != p.Owner)) as UnitModel;
-            if (onCollision != null)
+            hitUnit = CollisionDetection.CollisionDetector.SlowGetColliding(p, towers.Where(t => t.Owner != p.Owner)) as UnitModel;
+            if (hitUnit != null)
             {
-                p.OnCollision(onCollision);
+                p.OnCollision(hitUnit);
                 p.Expired = true; 
                 return;
             }

@@ -64,8 +64,7 @@ namespace PoniesVsDragons
 
         public void AddParticleEffects(string particleType, Vector3 position, float facing, float speed, TimeSpan timeToExpire)
         {
-            Vector3 defaultPos = new Vector3(0, 0, 0);
-            AddParticleEffects(particleType, position, facing, speed, timeToExpire, null, defaultPos, 0);
+            AddParticleEffects(particleType, position, facing, speed, timeToExpire, null, Vector3.Zero, 0);
         }
 
         public void AddParticleEffects(string particleType, TimeSpan timeToExpire, BasicModel model, Vector3 offset)
@@ -93,7 +92,7 @@ namespace PoniesVsDragons
             ParticleEmitterEntity pEmitter = new ParticleEmitterEntity(position,facing,speed);
             //what kind of particles are we putting in, do we want it immidiately, and for how long
 
-            ParticleSystem test = null;
+            ParticleSystem particleSystem = null;
 
             Single defaultRate;
 
@@ -112,20 +111,20 @@ namespace PoniesVsDragons
                     {
                         defaultRate = defaultRate / 2;
                     }
-                    test = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"), 1.0f, defaultTime, BlendState.Additive);
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                    particleSystem = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"), 1.0f, defaultTime, BlendState.Additive);
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
 
-                    test = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"), 1.0f, defaultTime, BlendState.Additive);
-                    pEmitter.AddSystemDelayed(test, defaultRate, TimeSpan.FromSeconds(.175), timeToExpire);
+                    particleSystem = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"), 1.0f, defaultTime, BlendState.Additive);
+                    pEmitter.AddSystemDelayed(particleSystem, defaultRate, TimeSpan.FromSeconds(.175), timeToExpire);
                     
-                    test = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"), 1.0f, defaultTime, BlendState.Additive);
-                    pEmitter.AddSystemDelayed(test, defaultRate, TimeSpan.FromSeconds(.25), timeToExpire);
+                    particleSystem = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"), 1.0f, defaultTime, BlendState.Additive);
+                    pEmitter.AddSystemDelayed(particleSystem, defaultRate, TimeSpan.FromSeconds(.25), timeToExpire);
                     if (detailLevel > 1)
                     {
-                        test = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"));
-                        pEmitter.AddSystemDelayed(test, defaultRate, TimeSpan.FromSeconds(.175), timeToExpire);
-                        test = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"));
-                        pEmitter.AddSystemDelayed(test, defaultRate, TimeSpan.FromSeconds(.25), timeToExpire);
+                        particleSystem = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"));
+                        pEmitter.AddSystemDelayed(particleSystem, defaultRate, TimeSpan.FromSeconds(.175), timeToExpire);
+                        particleSystem = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"));
+                        pEmitter.AddSystemDelayed(particleSystem, defaultRate, TimeSpan.FromSeconds(.25), timeToExpire);
                     }
                     break;
                 case "fireball":
@@ -139,12 +138,12 @@ namespace PoniesVsDragons
                         defaultRate = defaultRate / 2;
                     }
 
-                    test = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"), .25f, TimeSpan.FromSeconds(.15));
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                    particleSystem = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"), .25f, TimeSpan.FromSeconds(.15));
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
                     if (detailLevel > 1)
                     {
-                        test = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"), .25f, TimeSpan.FromSeconds(.15));
-                        pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                        particleSystem = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"), .25f, TimeSpan.FromSeconds(.15));
+                        pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
                     }
                     else 
                     {
@@ -176,12 +175,12 @@ namespace PoniesVsDragons
                         bulletColor = Color.HotPink;
                     if (detailLevel > 1)
                     {
-                        test = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), .75f, TimeSpan.FromSeconds(.15),bulletColor);
-                        pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                        particleSystem = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), .75f, TimeSpan.FromSeconds(.15),bulletColor);
+                        pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
                     
                     }
-                    test = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("flare"), .5f, TimeSpan.FromSeconds(.05));
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                    particleSystem = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("flare"), .5f, TimeSpan.FromSeconds(.05));
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
 
                     if (detailLevel == 1) 
                     {
@@ -200,12 +199,12 @@ namespace PoniesVsDragons
                     {
                         defaultRate = defaultRate / 2;
                     }
-                    test = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(.75),Color.Red);
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
-                    test = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(.75), Color.Blue);
-                    pEmitter.AddSystemDelayed(test, defaultRate, TimeSpan.FromSeconds(.25), timeToExpire);
-                    test = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(.75), Color.Green);
-                    pEmitter.AddSystemDelayed(test, defaultRate, TimeSpan.FromSeconds(.5), timeToExpire);
+                    particleSystem = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(.75),Color.Red);
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
+                    particleSystem = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(.75), Color.Blue);
+                    pEmitter.AddSystemDelayed(particleSystem, defaultRate, TimeSpan.FromSeconds(.25), timeToExpire);
+                    particleSystem = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(.75), Color.Green);
+                    pEmitter.AddSystemDelayed(particleSystem, defaultRate, TimeSpan.FromSeconds(.5), timeToExpire);
 
                     break;               
                 case "groupheal":
@@ -221,17 +220,17 @@ namespace PoniesVsDragons
                     float healrange = options.Abilities["group heal"].Range;
                     if (detailLevel > 1)
                     {
-                        test = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("heart"), .75f, TimeSpan.FromSeconds(3d), BlendState.Additive);
-                        pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
-                        test = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(1.5), Color.Green);
-                        pEmitter.AddSystemRotate(test, defaultRate, healrange, (float)(Math.PI / 60), (float)(Math.PI / 2), timeToExpire);
-                        test = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(1.5), Color.Yellow);
-                        pEmitter.AddSystemRotate(test, defaultRate, healrange, (float)(Math.PI / 60), (float)(3 * Math.PI / 2), timeToExpire);
+                        particleSystem = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("heart"), .75f, TimeSpan.FromSeconds(3d), BlendState.Additive);
+                        pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
+                        particleSystem = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(1.5), Color.Green);
+                        pEmitter.AddSystemRotate(particleSystem, defaultRate, healrange, (float)(Math.PI / 60), (float)(Math.PI / 2), timeToExpire);
+                        particleSystem = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(1.5), Color.Yellow);
+                        pEmitter.AddSystemRotate(particleSystem, defaultRate, healrange, (float)(Math.PI / 60), (float)(3 * Math.PI / 2), timeToExpire);
                     }
-                    test = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(1.5), Color.Red);
-                    pEmitter.AddSystemRotate(test, defaultRate, healrange, (float)(Math.PI / 60), 0, timeToExpire);
-                    test = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(1.5), Color.Blue);
-                    pEmitter.AddSystemRotate(test, defaultRate, healrange, (float)(Math.PI / 60), (float)(Math.PI), timeToExpire);
+                    particleSystem = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(1.5), Color.Red);
+                    pEmitter.AddSystemRotate(particleSystem, defaultRate, healrange, (float)(Math.PI / 60), 0, timeToExpire);
+                    particleSystem = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(1.5), Color.Blue);
+                    pEmitter.AddSystemRotate(particleSystem, defaultRate, healrange, (float)(Math.PI / 60), (float)(Math.PI), timeToExpire);
 
 
                     break;
@@ -247,14 +246,14 @@ namespace PoniesVsDragons
                         defaultRate = defaultRate / 2;
                     }
                     float roarrange = options.Abilities["roar"].Range;
-                    test = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(3d),Color.Black);
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                    particleSystem = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(3d),Color.Black);
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
                     if (detailLevel > 1)
                     {
-                        test = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(3d), Color.Magenta, BlendState.Additive);
-                        pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
-                        test = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(3d), Color.Purple, BlendState.Additive);
-                        pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                        particleSystem = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(3d), Color.Magenta, BlendState.Additive);
+                        pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
+                        particleSystem = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(3d), Color.Purple, BlendState.Additive);
+                        pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
                     }
                     break;
                 case "buildinglost":
@@ -268,16 +267,16 @@ namespace PoniesVsDragons
                     {
                         defaultRate = defaultRate / 2;
                     }
-                    test = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"),2.0f,TimeSpan.FromSeconds(2), BlendState.Additive);
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
-                    test = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("spark"),.5f, TimeSpan.FromSeconds(1d), BlendState.Additive);
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                    particleSystem = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"),2.0f,TimeSpan.FromSeconds(2), BlendState.Additive);
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
+                    particleSystem = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("spark"),.5f, TimeSpan.FromSeconds(1d), BlendState.Additive);
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
                     if (detailLevel > 1)
                     {
-                        test = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"),2.0f,TimeSpan.FromSeconds(2));
-                        pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
-                        test = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"), 2.0f, TimeSpan.FromSeconds(2));
-                        pEmitter.AddSystemDelayed(test, defaultRate, TimeSpan.FromSeconds(.5),timeToExpire);
+                        particleSystem = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"),2.0f,TimeSpan.FromSeconds(2));
+                        pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
+                        particleSystem = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"), 2.0f, TimeSpan.FromSeconds(2));
+                        pEmitter.AddSystemDelayed(particleSystem, defaultRate, TimeSpan.FromSeconds(.5),timeToExpire);
 
                     }
                     break;
@@ -292,8 +291,8 @@ namespace PoniesVsDragons
                     {
                         defaultRate = defaultRate / 2;
                     }
-                    test = new FountainParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), .5f, TimeSpan.FromSeconds(.25), BlendState.Additive);
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                    particleSystem = new FountainParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), .5f, TimeSpan.FromSeconds(.25), BlendState.Additive);
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
 
                     break;
                 case "darksplash":
@@ -307,8 +306,8 @@ namespace PoniesVsDragons
                     {
                         defaultRate = defaultRate / 2;
                     }
-                    test = new FountainParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), .5f, TimeSpan.FromSeconds(.25),Color.Black);
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                    particleSystem = new FountainParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), .5f, TimeSpan.FromSeconds(.25),Color.Black);
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
 
                     break;
                 case "dashtrail":
@@ -322,8 +321,8 @@ namespace PoniesVsDragons
                     {
                         defaultRate = defaultRate / 2;
                     }
-                    test = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(2.0d),Color.Orange);
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                    particleSystem = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(2.0d),Color.Orange);
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
 
                     break;
                 case "fear":
@@ -338,8 +337,8 @@ namespace PoniesVsDragons
                         defaultRate = defaultRate / 2;
                     }
 
-                    test = new FountainParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), .5f, TimeSpan.FromSeconds(.5),Color.Black);
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                    particleSystem = new FountainParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), .5f, TimeSpan.FromSeconds(.5),Color.Black);
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
 
                     break;
                 case "stun":
@@ -353,8 +352,8 @@ namespace PoniesVsDragons
                         defaultRate = defaultRate / 2;
                     }
 
-                    test = new FountainParticleSystem(graphics, particleEffect, AssetManager.GetParticle("star"), .25f, TimeSpan.FromSeconds(1),Color.Yellow);
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                    particleSystem = new FountainParticleSystem(graphics, particleEffect, AssetManager.GetParticle("star"), .25f, TimeSpan.FromSeconds(1),Color.Yellow);
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
 
                     break;
                 case "burningflame":
@@ -369,13 +368,13 @@ namespace PoniesVsDragons
                         defaultRate = defaultRate / 2;
                     }
 
-                    test = new BurnParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"), .5f, TimeSpan.FromSeconds(.5));
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                    particleSystem = new BurnParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"), .5f, TimeSpan.FromSeconds(.5));
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
 
                     if (detailLevel > 1)
                     {
-                        test = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"), .5f, TimeSpan.FromSeconds(.5));
-                        pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                        particleSystem = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"), .5f, TimeSpan.FromSeconds(.5));
+                        pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
                     }
                     else 
                     {
@@ -395,13 +394,13 @@ namespace PoniesVsDragons
                         defaultRate = defaultRate / 2;
                     }
 
-                    test = new BurnParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(1.0d),Color.HotPink);
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                    particleSystem = new BurnParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(1.0d),Color.HotPink);
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
 
                     if (detailLevel > 1)
                     {
-                        test = new FountainParticleSystem(graphics, particleEffect, AssetManager.GetParticle("flare"), .5f, TimeSpan.FromSeconds(1),BlendState.Additive);
-                        pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                        particleSystem = new FountainParticleSystem(graphics, particleEffect, AssetManager.GetParticle("flare"), .5f, TimeSpan.FromSeconds(1),BlendState.Additive);
+                        pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
                     }
                     else 
                     {
@@ -421,8 +420,8 @@ namespace PoniesVsDragons
                         defaultRate = defaultRate / 2;
                     }
 
-                    test = new UpwardTrailParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"));
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                    particleSystem = new UpwardTrailParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"));
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
 
                     if (detailLevel <= 1)
                     {
@@ -442,15 +441,15 @@ namespace PoniesVsDragons
                         defaultRate = defaultRate / 2;
                     }
 
-                    test = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"),1.5f,TimeSpan.FromSeconds(1.5),BlendState.Additive);
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
-                    test = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("spark"), .75f, TimeSpan.FromSeconds(1.5), BlendState.Additive);
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                    particleSystem = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"),1.5f,TimeSpan.FromSeconds(1.5),BlendState.Additive);
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
+                    particleSystem = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("spark"), .75f, TimeSpan.FromSeconds(1.5), BlendState.Additive);
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
 
                     if (detailLevel > 1)
                     {
-                        test = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"), 1f, TimeSpan.FromSeconds(2));
-                        pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                        particleSystem = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"), 1f, TimeSpan.FromSeconds(2));
+                        pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
                     }
 
                     break;
@@ -466,14 +465,14 @@ namespace PoniesVsDragons
                         defaultRate = defaultRate / 2;
                     }
 
-                    test = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"), .5f, TimeSpan.FromSeconds(1.5),BlendState.Additive);
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
-                    test = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("spark"), .25f, TimeSpan.FromSeconds(1.5), BlendState.Additive);
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                    particleSystem = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"), .5f, TimeSpan.FromSeconds(1.5),BlendState.Additive);
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
+                    particleSystem = new ExplosionParticleSystem(graphics, particleEffect, AssetManager.GetParticle("spark"), .25f, TimeSpan.FromSeconds(1.5), BlendState.Additive);
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
                     if (detailLevel > 1) 
                     {
-                        test = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"), .5f, TimeSpan.FromSeconds(2));
-                        pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                        particleSystem = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"), .5f, TimeSpan.FromSeconds(2));
+                        pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
                     }  
                     
                     break;
@@ -491,15 +490,15 @@ namespace PoniesVsDragons
 
                     if (detailLevel > 1)
                     {
-                        test = new UpwardStraightTrailParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(2.0d),Color.CornflowerBlue, BlendState.Additive);
-                        pEmitter.AddSystemRotate(test, defaultRate, 300, (float) (Math.PI / 120), (float)(Math.PI / 2), timeToExpire);
-                        test = new UpwardStraightTrailParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(2.0d), Color.CornflowerBlue, BlendState.Additive);
-                        pEmitter.AddSystemRotate(test, defaultRate, 300, (float) (Math.PI / 120), (float) (3 * Math.PI / 2), timeToExpire);
+                        particleSystem = new UpwardStraightTrailParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(2.0d),Color.CornflowerBlue, BlendState.Additive);
+                        pEmitter.AddSystemRotate(particleSystem, defaultRate, 300, (float) (Math.PI / 120), (float)(Math.PI / 2), timeToExpire);
+                        particleSystem = new UpwardStraightTrailParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(2.0d), Color.CornflowerBlue, BlendState.Additive);
+                        pEmitter.AddSystemRotate(particleSystem, defaultRate, 300, (float) (Math.PI / 120), (float) (3 * Math.PI / 2), timeToExpire);
                     }
-                    test = new UpwardStraightTrailParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(2.0d), Color.CornflowerBlue, BlendState.Additive);
-                    pEmitter.AddSystemRotate(test, defaultRate, 300, (float) (Math.PI / 120), 0, timeToExpire);
-                    test = new UpwardStraightTrailParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(2.0d), Color.CornflowerBlue, BlendState.Additive);
-                    pEmitter.AddSystemRotate(test, defaultRate, 300, (float) (Math.PI / 120), (float) (Math.PI), timeToExpire);
+                    particleSystem = new UpwardStraightTrailParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(2.0d), Color.CornflowerBlue, BlendState.Additive);
+                    pEmitter.AddSystemRotate(particleSystem, defaultRate, 300, (float) (Math.PI / 120), 0, timeToExpire);
+                    particleSystem = new UpwardStraightTrailParticleSystem(graphics, particleEffect, AssetManager.GetParticle("orb"), 1.0f, TimeSpan.FromSeconds(2.0d), Color.CornflowerBlue, BlendState.Additive);
+                    pEmitter.AddSystemRotate(particleSystem, defaultRate, 300, (float) (Math.PI / 120), (float) (Math.PI), timeToExpire);
                     
 
                     break;
@@ -515,8 +514,8 @@ namespace PoniesVsDragons
                         defaultRate = defaultRate / 2;
                     }
 
-                    test = new BurnParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"), .05f, TimeSpan.FromSeconds(.5));
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                    particleSystem = new BurnParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"), .05f, TimeSpan.FromSeconds(.5));
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
 
                     if (detailLevel <= 1) 
                     {
@@ -535,12 +534,12 @@ namespace PoniesVsDragons
                     {
                         defaultRate = defaultRate / 2;
                     }
-                    test = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"), .25f, TimeSpan.FromSeconds(.15));
-                    pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                    particleSystem = new TrailingGlowParticleSystem(graphics, particleEffect, AssetManager.GetParticle("fire"), .25f, TimeSpan.FromSeconds(.15));
+                    pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
                     if (detailLevel > 1)
                     {
-                        test = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"), .25f, TimeSpan.FromSeconds(1), BlendState.NonPremultiplied);
-                        pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                        particleSystem = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("smoke"), .25f, TimeSpan.FromSeconds(1), BlendState.NonPremultiplied);
+                        pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
                     }
                     else 
                     {
@@ -562,8 +561,8 @@ namespace PoniesVsDragons
 
                     if (detailLevel > 1)
                     {
-                        test = new FountainParticleSystem(graphics, particleEffect, AssetManager.GetParticle("coin"), .25f, TimeSpan.FromSeconds(1), BlendState.Additive);
-                        pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                        particleSystem = new FountainParticleSystem(graphics, particleEffect, AssetManager.GetParticle("coin"), .25f, TimeSpan.FromSeconds(1), BlendState.Additive);
+                        pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
                     }
                     else 
                     {
@@ -585,8 +584,8 @@ namespace PoniesVsDragons
 
                     if (detailLevel > 1)
                     {
-                        test = new FountainParticleSystem(graphics, particleEffect, AssetManager.GetParticle("cross"), .25f, TimeSpan.FromSeconds(1), BlendState.Additive);
-                        pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                        particleSystem = new FountainParticleSystem(graphics, particleEffect, AssetManager.GetParticle("cross"), .25f, TimeSpan.FromSeconds(1), BlendState.Additive);
+                        pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
                     }
                     else 
                     {
@@ -608,8 +607,8 @@ namespace PoniesVsDragons
 
                     if (detailLevel > 1)
                     {
-                        test = new FountainParticleSystem(graphics, particleEffect, AssetManager.GetParticle("lightning"), .25f, TimeSpan.FromSeconds(1), BlendState.Additive);
-                        pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                        particleSystem = new FountainParticleSystem(graphics, particleEffect, AssetManager.GetParticle("lightning"), .25f, TimeSpan.FromSeconds(1), BlendState.Additive);
+                        pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
                     }
                     else 
                     {
@@ -621,8 +620,8 @@ namespace PoniesVsDragons
                     if (detailLevel > 1)
                     {
                         defaultRate = 10.0f;
-                        test = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("bloodsplat"), 1.0f, TimeSpan.FromSeconds(1));
-                        pEmitter.AddSystemStandard(test, defaultRate, timeToExpire);
+                        particleSystem = new PlumeParticleSystem(graphics, particleEffect, AssetManager.GetParticle("bloodsplat"), 1.0f, TimeSpan.FromSeconds(1));
+                        pEmitter.AddSystemStandard(particleSystem, defaultRate, timeToExpire);
                     }
                     else 
                     {

@@ -46,8 +46,7 @@ namespace PoniesVsDragons.Entities
                         break;
                 }
 
-                ModifierInfo mod = new ModifierInfo(modName, duration, this.value, false, tag);
-                return (new List<ModifierInfo>() { mod });
+                return new List<ModifierInfo>() { new ModifierInfo(modName, duration, this.value, false, tag) };
             }
 
         
