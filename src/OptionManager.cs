@@ -13,7 +13,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using System.Xml.Linq;
-using System.Xml;
 
 namespace PoniesVsDragons
 {
@@ -143,9 +142,6 @@ namespace PoniesVsDragons
 
         private void LoadOptions()
         {
-            XmlReaderSettings settings = new XmlReaderSettings();
-            settings.IgnoreWhitespace = true;
-
             // Elements read below with a direct cast are required: a missing one gives a null
             // element, and the cast throws. Only the ...ForElement helpers tolerate absence.
             XDocument document = XDocument.Load(OPTIONS_FILE);
@@ -158,12 +154,12 @@ namespace PoniesVsDragons
             // The value is seconds and may be fractional; 2.5 gives a 2.5 second minimum.
             this.logoScreenMinDisplay = TimeSpan.FromSeconds((double)optionNode.Element("LogoScreenMinDisplay"));
 
-            XElement mapNode = optionNode.Element("SceneOptions");
-            XElement mapPropNode = mapNode.Element("MapProperties");
+            XElement sceneNode = optionNode.Element("SceneOptions");
+            XElement mapPropNode = sceneNode.Element("MapProperties");
             // Tree count, plant count and clutter radius come from SceneOptions, while map width
             // and height come from its nested MapProperties element.
-            this.scene = new SceneOptions((int)mapNode.Element("NumberOfTrees"), (int)mapNode.Element("NumberOfPlants"),
-                (float)mapNode.Element("ClutterRadius"), (int)mapPropNode.Element("Width"), (int)mapPropNode.Element("Height"));
+            this.scene = new SceneOptions((int)sceneNode.Element("NumberOfTrees"), (int)sceneNode.Element("NumberOfPlants"),
+                (float)sceneNode.Element("ClutterRadius"), (int)mapPropNode.Element("Width"), (int)mapPropNode.Element("Height"));
 
             XElement cityNode = optionNode.Element("CityPlacementOptions");
             LoadCityOptions(cityNode);
@@ -237,11 +233,8 @@ namespace PoniesVsDragons
                 cityHealth = (int)city.Element("Health");
                 // Each ancillary city keeps the same index in both lists, so entry i in one list
                 // mirrors entry i in the other.
-                Vector2 cityPos1 = new Vector2(cityX, -cityY);
-                Vector2 cityPos2 = new Vector2(-cityX, cityY);
-
-                cityPos.Add(cityPos1);
-                cityPosReflected.Add(cityPos2);
+                cityPos.Add(new Vector2(cityX, -cityY));
+                cityPosReflected.Add(new Vector2(-cityX, cityY));
             }
 
             this.cities = new CityOptions(mainCityPos, cityPos, mainCityPosReflected, cityPosReflected,
@@ -262,11 +255,8 @@ namespace PoniesVsDragons
                 float towerX = (float)tower.Element("Xpos");
                 float towerY = (float)tower.Element("Ypos");
                 towerHealth = (int)tower.Element("Health");
-                Vector2 towerPos1 = new Vector2(towerX, -towerY);
-                Vector2 towerPos2 = new Vector2(-towerX, towerY);
-
-                towerPos.Add(towerPos1);
-                towerPosReflected.Add(towerPos2);
+                towerPos.Add(new Vector2(towerX, -towerY));
+                towerPosReflected.Add(new Vector2(-towerX, towerY));
             }
 
             // PlacementRange is required, while GoldOnKill falls back to 0.
