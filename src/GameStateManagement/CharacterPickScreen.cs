@@ -93,16 +93,16 @@ namespace PoniesVsDragons.GameStateManagement
             }
 
             Vector2 mousePos = (ScreenManager.Game as Game1).Cursor.Position;
-            float _x = mousePos.X;
-            float _y = mousePos.Y;
+            float mouseX = mousePos.X;
+            float mouseY = mousePos.Y;
             if (lastMousePos != mousePos)
             {
-                if (_x > dragonRect.X && _x < dragonRect.X + dragonRect.Width && _y > dragonRect.Y && _y < dragonRect.Y + dragonRect.Height)
+                if (mouseX > dragonRect.X && mouseX < dragonRect.X + dragonRect.Width && mouseY > dragonRect.Y && mouseY < dragonRect.Y + dragonRect.Height)
                 {
                     selectedFaction = Faction.DRAGON;
                 }
 
-                if (_x > ponyRect.X && _x < ponyRect.X + ponyRect.Width && _y > ponyRect.Y && _y < ponyRect.Y + ponyRect.Height)
+                if (mouseX > ponyRect.X && mouseX < ponyRect.X + ponyRect.Width && mouseY > ponyRect.Y && mouseY < ponyRect.Y + ponyRect.Height)
                 {
                     selectedFaction = Faction.PONY;
                 }

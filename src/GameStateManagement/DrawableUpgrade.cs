@@ -17,16 +17,16 @@ namespace PoniesVsDragons.GameStateManagement {
         public DrawableUpgrade RightChild { get; set; }
         private Texture2D blank;
 
-        public DrawableUpgrade(UpgradeInfo upgradeInfo, Rectangle drawRect, List<DrawableUpgrade> children) {
+        public DrawableUpgrade(UpgradeInfo upgradeInfo, Rectangle drawRect, List<DrawableUpgrade> allUpgrades) {
             this.blank = AssetManager.GetTexture("blank");
             this.Upgrade = upgradeInfo;
             this.DrawRectangle = drawRect;
             this.SpriteTexture = AssetManager.GetTexture(upgradeInfo.SpriteName);
             if (Upgrade.Children.Count == 2) { //Then we should make two more Drawables
-                LeftChild = new DrawableUpgrade(UpgradeManager.GetInstance().GetUpgrade(upgradeInfo.Faction, Upgrade.Children[0]), new Rectangle(DrawRectangle.X - DrawRectangle.Width, DrawRectangle.Y + (DrawRectangle.Height * 2), DrawRectangle.Height, DrawRectangle.Width), children);
-                RightChild = new DrawableUpgrade(UpgradeManager.GetInstance().GetUpgrade(upgradeInfo.Faction, Upgrade.Children[1]), new Rectangle(DrawRectangle.X + DrawRectangle.Width, DrawRectangle.Y + (DrawRectangle.Height * 2), DrawRectangle.Height, DrawRectangle.Width), children);
-                children.Add(LeftChild);
-                children.Add(RightChild);
+                LeftChild = new DrawableUpgrade(UpgradeManager.GetInstance().GetUpgrade(upgradeInfo.Faction, Upgrade.Children[0]), new Rectangle(DrawRectangle.X - DrawRectangle.Width, DrawRectangle.Y + (DrawRectangle.Height * 2), DrawRectangle.Height, DrawRectangle.Width), allUpgrades);
+                RightChild = new DrawableUpgrade(UpgradeManager.GetInstance().GetUpgrade(upgradeInfo.Faction, Upgrade.Children[1]), new Rectangle(DrawRectangle.X + DrawRectangle.Width, DrawRectangle.Y + (DrawRectangle.Height * 2), DrawRectangle.Height, DrawRectangle.Width), allUpgrades);
+                allUpgrades.Add(LeftChild);
+                allUpgrades.Add(RightChild);
                 LeftChild.Right = RightChild;
                 RightChild.Left = LeftChild;
                 LeftChild.Up = this;
@@ -40,8 +40,8 @@ namespace PoniesVsDragons.GameStateManagement {
 
                 this.Down = LeftChild;
             } else if (Upgrade.Children.Count == 1) { //Then just one more Drawable
-                LeftChild = new DrawableUpgrade(UpgradeManager.GetInstance().GetUpgrade(upgradeInfo.Faction, Upgrade.Children[0]), new Rectangle(DrawRectangle.X, DrawRectangle.Y + (DrawRectangle.Height * 2), DrawRectangle.Height, DrawRectangle.Width), children);
-                children.Add(LeftChild);
+                LeftChild = new DrawableUpgrade(UpgradeManager.GetInstance().GetUpgrade(upgradeInfo.Faction, Upgrade.Children[0]), new Rectangle(DrawRectangle.X, DrawRectangle.Y + (DrawRectangle.Height * 2), DrawRectangle.Height, DrawRectangle.Width), allUpgrades);
+                allUpgrades.Add(LeftChild);
                 this.Down = LeftChild;
                 LeftChild.Up = this;
             }

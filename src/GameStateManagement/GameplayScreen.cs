@@ -271,9 +271,6 @@ namespace PoniesVsDragons.GameStateManagement
         }
         
         private void HandleGameOver(object sender, GameOverEventArgs e) { 
-            DateTime endTime = DateTime.Now;
-            TimeSpan duration = endTime.Subtract(startTime);
-
             string message;
 
             // The player wins when the hero's faction matches the winning faction, and loses

@@ -10,7 +10,7 @@ namespace PoniesVsDragons.GameStateManagement
     {
 
         private int page;
-        private int numPages;
+        private int lastPage;
 
         private SpriteFont font;
         private SpriteFont titleFont;
@@ -34,7 +34,7 @@ namespace PoniesVsDragons.GameStateManagement
             : base(screenManager, "How To Play")
         {
             page = 0;
-            numPages = 4;
+            lastPage = 4;
 
             graphics = this.ScreenManager.GraphicsDevice;
             camera = new Camera(graphics);
@@ -64,7 +64,7 @@ namespace PoniesVsDragons.GameStateManagement
 
         void HowToPlayMenuNextSelected(object sender, PlayerIndexEventArgs e)
         {
-            if (page < numPages)
+            if (page < lastPage)
                 ++page;
             else
                 OnCancel(sender, e);

@@ -87,7 +87,6 @@ namespace PoniesVsDragons.GameStateManagement
         /// </summary>
         public override void LoadContent()
         {
-            ContentManager content = ScreenManager.Game.Content;
             // The texture comes from the shared AssetManager cache, not from a ContentManager.
             gradientTexture = AssetManager.GetTexture("gradient");
         }

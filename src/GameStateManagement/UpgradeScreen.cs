@@ -135,32 +135,32 @@ namespace PoniesVsDragons.GameStateManagement {
 
         public override void HandleInput(InputState input) {
             PlayerIndex playerIndex;
-            DrawableUpgrade dqUpgrade = allUpgrades.Where(dq => dq.Upgrade == selectedUpgrade).FirstOrDefault();
+            DrawableUpgrade selectedDrawable = allUpgrades.Where(u => u.Upgrade == selectedUpgrade).FirstOrDefault();
 
             if (input.IsMenuCancel(ControllingPlayer, out playerIndex)) {
                 ScreenManager.RemoveScreen(this);
             }
 
             /* If we get in a bad state, go to the first state */
-            if (dqUpgrade == null && upgrades.Count > 0) {
-                dqUpgrade = upgrades[0];
-                selectedUpgrade = dqUpgrade.Upgrade;
+            if (selectedDrawable == null && upgrades.Count > 0) {
+                selectedDrawable = upgrades[0];
+                selectedUpgrade = selectedDrawable.Upgrade;
             }
 
-            if (input.IsMenuUp(playerIndex) && dqUpgrade != null && dqUpgrade.Up != null) {
-                selectedUpgrade = dqUpgrade.Up.Upgrade;
+            if (input.IsMenuUp(playerIndex) && selectedDrawable != null && selectedDrawable.Up != null) {
+                selectedUpgrade = selectedDrawable.Up.Upgrade;
             }
 
-            if (input.IsMenuDown(playerIndex) && dqUpgrade != null && dqUpgrade.Down != null) {
-                selectedUpgrade = dqUpgrade.Down.Upgrade;
+            if (input.IsMenuDown(playerIndex) && selectedDrawable != null && selectedDrawable.Down != null) {
+                selectedUpgrade = selectedDrawable.Down.Upgrade;
             }
 
-            if (input.IsMenuLeft(playerIndex) && dqUpgrade != null && dqUpgrade.Left != null) {
-                selectedUpgrade = dqUpgrade.Left.Upgrade;
+            if (input.IsMenuLeft(playerIndex) && selectedDrawable != null && selectedDrawable.Left != null) {
+                selectedUpgrade = selectedDrawable.Left.Upgrade;
             }
 
-            if (input.IsMenuRight(playerIndex) && dqUpgrade != null && dqUpgrade.Right != null) {
-                selectedUpgrade = dqUpgrade.Right.Upgrade;
+            if (input.IsMenuRight(playerIndex) && selectedDrawable != null && selectedDrawable.Right != null) {
+                selectedUpgrade = selectedDrawable.Right.Upgrade;
             }
 
             if (input.IsUpgradeScreen(playerIndex)) {
