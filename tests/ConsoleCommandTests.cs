@@ -83,7 +83,7 @@ namespace PoniesVsDragons.Tests
             GameConsole console = host.Game.Console;
             AbilityInfo heroAttack = host.Run(() => OptionManager.GetInstance().Abilities["hero attack"]);
             float cooldown = heroAttack.Cooldown;
-            string file = Path.Combine(Path.GetTempPath(), "conptests-" + Guid.NewGuid().ToString("N") + ".xml");
+            string file = Path.Combine(Path.GetTempPath(), "consolecommandtests-" + Guid.NewGuid().ToString("N") + ".xml");
             string folder = Path.ChangeExtension(file, null);
             try
             {

@@ -1,5 +1,5 @@
 /*
- * The rules beneath the unit jobs: the modifier factory, stun and fear, cooldown adjustment, the
+ * The rules beneath the units: the modifier factory, stun and fear, cooldown adjustment, the
  * health cap, the maximum-health factor, oriented-box and ray intersection, skinned animation and
  * the controllers' event streams.
  */

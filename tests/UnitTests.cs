@@ -1,5 +1,5 @@
 /*
- * The "Units" jobs in a real match: moving, each hero ability of each faction, death and respawn,
+ * Units in a real match: moving, each hero ability of each faction, death and respawn,
  * building towers, pickups and the end of the match.
  */
 using System;

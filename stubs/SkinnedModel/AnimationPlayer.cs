@@ -1,6 +1,6 @@
 /*
  * Stand-in for the outside skinned-animation runtime library (SkinnedModel), which no package registry
- * serves; written from BasicModel, its only caller. Plays one clip at a time, looping: Update moves the
+ * serves; BasicModel is its only caller. Plays one clip at a time, looping: Update moves the
  * clip time on, applies every keyframe passed since the last Update to the bones' local transforms,
  * then rebuilds each bone's world transform (local times parent's world, the root under the given root
  * transform) and skin transform (inverse bind pose times world) for SkinnedEffect.SetBoneTransforms.

@@ -1,12 +1,11 @@
 /*
  * Stand-in for the outside in-game console library (XNAGameConsole), which no package registry
- * serves; written from the game's callers (Game1, KeyboardController, GameplayScreen, HealthModifier
- * and src/ConsoleCommands). The constructor adds the console's own drawable component to
- * game.Components, because Game1 never adds, updates or draws the console. While the console is
- * open, characters from the window's TextInput event build a line; Enter runs the command whose Name
- * is the line's first word, with the remaining words as arguments (a double-quoted group stays one
- * word, quotes kept), and prints each line of its result. Echoed command lines, results, errors and
- * WriteLine text all collect in one output list that the component draws.
+ * serves. The constructor adds the console's own drawable component to game.Components, because
+ * Game1 never adds, updates or draws the console. While the console is open, characters from the
+ * window's TextInput event build a line; Enter runs the command whose Name is the line's first word,
+ * with the remaining words as arguments (a double-quoted group stays one word, quotes kept), and
+ * prints each line of its result. Echoed command lines, results, errors and WriteLine text all
+ * collect in one output list that the component draws.
  */
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 /*
  * Stand-in for the outside in-game console library's command interface (XNAGameConsole), which no
- * package registry serves. Written from the game's callers: the eight classes in src/ConsoleCommands
- * implement it and GameConsole runs them by Name.
+ * package registry serves. The eight classes in src/ConsoleCommands implement it and GameConsole
+ * runs them by Name.
  */
 namespace XNAGameConsole
 {
