@@ -56,8 +56,6 @@ namespace PoniesVsDragons.GameStateManagement
         /// view.
         /// </summary>
         Vector3 camVector = new Vector3(0, 600, -600);
- 
-        DateTime startTime;
 
         // Constructor.
         public GameplayScreen(ScreenManager screenManager)
@@ -120,7 +118,6 @@ namespace PoniesVsDragons.GameStateManagement
             frameRateCounter = new FrameRateCounter(ScreenManager.Game);
 
             viewport = graphicsDevice.Viewport;
-            startTime = DateTime.Now;
         }
 
         public override void LoadContent() {
